@@ -1,0 +1,10 @@
+using UnityEngine;
+
+public class BtnSound : MonoBehaviour
+{
+
+    public void Play()
+    {
+        ScriptableObject.CreateInstance<SoundPlayer>().Init("click", true);
+    }
+}

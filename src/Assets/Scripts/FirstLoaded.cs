@@ -1,0 +1,9 @@
+using UnityEngine;
+
+public class FirstLoaded : ScriptableObject
+{
+    public FirstLoaded()
+    {
+        GlobalVars.fl = this;
+    }
+}

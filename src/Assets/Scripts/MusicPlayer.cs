@@ -1,0 +1,11 @@
+using UnityEngine;
+
+public class MusicPlayer : MonoBehaviour {
+	void Start () {
+		
+	}
+	
+	void Update () {
+		
+	}
+}
