@@ -99,7 +99,7 @@ public class Player : MonoBehaviour
 
     private void LoadedFlag() => PlayerPrefs.SetInt("firstLoad", 1);
 
-    public void LoadFinished(bool newGame)
+    public void LoadFinished(bool newGame = false)
     {
         GlobalVars.debugLoading.text = Loca.GetString("general.loading");
         this.dm = GlobalVars.dm;

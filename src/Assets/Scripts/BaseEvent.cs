@@ -4,6 +4,7 @@ using System;
 public class BaseEvent
 {
     public string type;
+    public long timeStamp;
 }
 
 [Serializable]

@@ -5,12 +5,12 @@ public class CloseClick : MonoBehaviour {
 	public delegate void Closed();
 	public Closed caller;
 
-	public void BlockClicksNoPopup (Closed c) {
+	public void BlockClicksNoPopup (Closed c = null) {
 		caller += c;
 		gameObject.SetActive (true);
 	}
 
-	public void BlockClicks (Closed c) {
+	public void BlockClicks (Closed c = null) {
 		caller += c;
 		gameObject.SetActive (true);
 		GlobalVars.eh.popupOpen = true;

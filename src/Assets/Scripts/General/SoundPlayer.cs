@@ -14,7 +14,7 @@ public class SoundPlayer : ScriptableObject {
 		Init(whatSound,autoDestroy);
 	}
 
-	public void Init(string whatSound,bool autoDestroy){
+	public void Init(string whatSound,bool autoDestroy = true){
 		if(PlayerPrefs.GetInt("sound") == 0){
 		
 			sfxOBJ = new GameObject("SFX");

@@ -1,0 +1,7 @@
+// The cards of the start collection.
+public enum AllCards
+{
+    Diversity = 0,
+    Mobilization = 1,
+    Recon = 2
+}
