@@ -44,6 +44,9 @@ public class StartUp : MonoBehaviour {
         
 
         Debug.Log("Online checked");
+        if (GlobalVars.fl == null) {
+            ScriptableObject.CreateInstance<FirstLoaded>();
+        }
 		
 
         if (result != null && result.responseCode == 200000) {

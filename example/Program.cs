@@ -1,0 +1,140 @@
+// The start: loads the main scene, runs frames and reads commands, one a line, from standard input (# comments):
+// scene NAME | click OBJECT [Component.]METHOD [ARG...] | type OBJECT TEXT | tap X Y | wait SECONDS | show [OBJECT] | quit
+// OBJECT is a GameObject's name (a copy's "(Clone)" may be left out), NAME#N the N-th one (from 0), or a path a/b/c.
+using System;
+using System.Collections.Generic;
+using System.Globalization;
+using System.Linq;
+using System.Reflection;
+using TMPro;
+using UnityEngine;
+using UnityEngine.SceneManagement;
+using UnityEngine.UI;
+
+public static class Program
+{
+    public static void Main()
+    {
+        CultureInfo.DefaultThreadCurrentCulture = CultureInfo.CurrentCulture = CultureInfo.InvariantCulture;
+        Scenes.Register();
+        SceneManager.LoadScene("main");
+        Engine.Frame();
+        string line;
+        while ((line = Console.ReadLine()) != null)
+        {
+            line = line.Trim();
+            if (line.Length == 0 || line.StartsWith("#")) continue;
+            Console.WriteLine("> " + line);
+            if (!Run(line)) break;
+        }
+        Engine.Quit();
+    }
+
+    static bool Run(string line)
+    {
+        string[] w = line.Split(' ', StringSplitOptions.RemoveEmptyEntries);
+        try
+        {
+            switch (w[0])
+            {
+                case "scene": SceneManager.LoadScene(w[1]); Engine.Frame(); break;
+                case "click":
+                    try { Click(w[1], w[2], w.Skip(3).ToArray()); }
+                    finally { Engine.Frame(); }
+                    break;
+                case "type":
+                    Find(w[1], false).GetComponent<InputField>().text = string.Join(" ", w.Skip(2));
+                    Engine.Frame();
+                    break;
+                case "tap": Tap(new Vector3(float.Parse(w[1]), float.Parse(w[2]), 0f)); break;
+                case "wait": Engine.Run(float.Parse(w[1])); break;
+                case "show": Show(w.Length > 1 ? Find(w[1], false) : null); break;
+                case "quit": return false;
+                default: Console.WriteLine("! unknown command: " + w[0]); break;
+            }
+        }
+        catch (Exception e)
+        {
+            var x = e is TargetInvocationException t ? t.InnerException : e;
+            Console.WriteLine("! " + (x.GetType() == typeof(Exception) ? "" : x.GetType().Name + ": ") + x.Message);
+        }
+        return true;
+    }
+
+    // Active objects depth first, with their paths (inactive ones too when all).
+    static IEnumerable<(GameObject g, string path)> Walk(Transform t, string path, bool all)
+    {
+        if (!all && !t.gameObject.activeSelf) yield break;
+        path = path == null ? t.name : path + "/" + t.name;
+        yield return (t.gameObject, path);
+        for (int i = 0; i < t.childCount; i++)
+            foreach (var x in Walk(t.GetChild(i), path, all)) yield return x;
+    }
+
+    static IEnumerable<(GameObject g, string path)> All(bool all) => Engine.Roots.SelectMany(r => Walk(r.transform, null, all));
+
+    static GameObject Find(string name, bool all)
+    {
+        int n = 0, hash = name.LastIndexOf('#');
+        if (hash > 0) { n = int.Parse(name.Substring(hash + 1)); name = name.Substring(0, hash); }
+        string end = "/" + name.Replace("(Clone)", "");
+        var found = All(all).Where(x => ("/" + x.path).Replace("(Clone)", "").EndsWith(end)).Skip(n).FirstOrDefault();
+        return found.g ?? throw new Exception("no active object " + name + (hash > 0 ? "#" + n : ""));
+    }
+
+    // What a tap on a button wired to METHOD does; SetActive reaches inactive objects too (a button showing a panel).
+    static void Click(string name, string method, string[] args)
+    {
+        string comp = null;
+        int dot = method.LastIndexOf('.');
+        if (dot > 0) { comp = method.Substring(0, dot); method = method.Substring(dot + 1); }
+        var g = Find(name, method == "SetActive");
+        var targets = new List<object>();
+        if (comp == null || comp == "GameObject") targets.Add(g);
+        targets.AddRange(g.GetComponents<Component>().Where(c => comp == null || c.GetType().Name == comp));
+        foreach (var target in targets)
+            foreach (var m in target.GetType().GetMethods(BindingFlags.Public | BindingFlags.Instance))
+            {
+                var ps = m.GetParameters();
+                if (m.Name != method || args.Length > ps.Length || ps.Skip(args.Length).Any(p => !p.IsOptional)) continue;
+                var values = new object[ps.Length];
+                for (int i = 0; i < ps.Length; i++)
+                {
+                    var pt = ps[i].ParameterType;
+                    values[i] = i >= args.Length ? ps[i].DefaultValue : pt.IsEnum ? Enum.Parse(pt, args[i]) : Convert.ChangeType(args[i], pt);
+                }
+                m.Invoke(target, values);
+                return;
+            }
+        throw new Exception("no public method " + (comp != null ? comp + "." : "") + method + " with " + args.Length + " arguments on " + name);
+    }
+
+    // A press and a release at a screen point; the press reaches the map's pointer-down handlers (its EventTrigger in Unity).
+    static void Tap(Vector3 p)
+    {
+        Engine.SetMouse(p, true);
+        var map = GameObject.Find("CanvasWorld");
+        if (map != null)
+        {
+            map.GetComponent<TreasureHunter>().StartDrag();
+            map.GetComponent<ManageCountry>().StartDrag();
+        }
+        Engine.Frame();
+        Engine.SetMouse(p, false);
+        Engine.Frame();
+    }
+
+    // path: text for every active text with something in it.
+    static void Show(GameObject from)
+    {
+        var list = from == null ? All(false) : Walk(from.transform, Path(from.transform.parent), false);
+        foreach (var (g, path) in list)
+            foreach (var c in g.GetComponents<Component>())
+            {
+                string text = c switch { Text t => t.text, TMP_Text t => t.text, TextMesh t => t.text, _ => null };
+                if (!string.IsNullOrEmpty(text)) Console.WriteLine(path + ": " + text.Replace("\n", " | "));
+            }
+    }
+
+    static string Path(Transform t) => t == null ? null : (t.parent == null ? t.name : Path(t.parent) + "/" + t.name);
+}
