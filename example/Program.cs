@@ -30,7 +30,7 @@ public static class Program
         Engine.Quit();
     }
 
-    static bool Run(string line)
+    public static bool Run(string line)
     {
         string[] w = line.Split(' ', StringSplitOptions.RemoveEmptyEntries);
         try

@@ -1,0 +1,80 @@
+// Drives the game as a person does through the start (example/): a save folder, the start's scenes, its commands.
+using System.Net.Sockets;
+using System.Reflection;
+using UnityEngine;
+using UnityEngine.SceneManagement;
+
+[assembly: Xunit.CollectionBehavior(DisableTestParallelization = true)]
+
+public static class World
+{
+    static bool registered;
+    static string server;
+
+    public static string DataDir { get; private set; }
+
+    // The game started on a save folder (a new one unless given); offline unless the server stand-in is asked for.
+    public static void Start(string dataDir = null, bool online = false)
+    {
+        System.Globalization.CultureInfo.CurrentCulture = System.Globalization.CultureInfo.InvariantCulture;
+        DataDir = dataDir ?? Directory.CreateTempSubdirectory("game").FullName;
+        Environment.SetEnvironmentVariable("GAME_DATA_DIR", DataDir);
+        Environment.SetEnvironmentVariable("GAME_SERVER_URL", online ? Server() : "http://127.0.0.1:9");
+        Engine.Reset();
+        foreach (FieldInfo f in typeof(GlobalVars).GetFields())
+        {
+            if (typeof(UnityEngine.Object).IsAssignableFrom(f.FieldType)) f.SetValue(null, null);
+        }
+        if (!registered) { Scenes.Register(); registered = true; }
+        SceneManager.LoadScene("main");
+        Engine.Frame();
+        Engine.Run(3);
+    }
+
+    // A new game whose start country is chosen: the tutorial's first campaign.
+    public static void NewGame(int country = 12, bool online = false)
+    {
+        Start(null, online);
+        Do("click Country" + country + " Clicked", "click Confirm AnswerQuest true");
+    }
+
+    public static DataManager Dm => GlobalVars.dm;
+    public static Player_Data_v2 Pd => GlobalVars.dm.data.playerD;
+    public static Country_Data C(int id) => GlobalVars.dm.data.countryD[id];
+
+    // Runs the start's commands and returns what they printed.
+    public static string Do(params string[] commands)
+    {
+        var before = Console.Out;
+        var output = new StringWriter();
+        Console.SetOut(output);
+        try
+        {
+            foreach (string c in commands) Program.Run(c);
+        }
+        finally
+        {
+            Console.SetOut(before);
+        }
+        return output.ToString();
+    }
+
+    // The server stand-in, started once in this process on a free port with its own data folder.
+    public static string Server()
+    {
+        if (server != null) return server;
+        var probe = new TcpListener(System.Net.IPAddress.Loopback, 0);
+        probe.Start();
+        int port = ((System.Net.IPEndPoint)probe.LocalEndpoint).Port;
+        probe.Stop();
+        string dir = Directory.CreateTempSubdirectory("server").FullName;
+        var main = Assembly.Load("GameServer").EntryPoint;
+        new Thread(() => main.Invoke(null, new object[] { new[] { port.ToString(), dir } })) { IsBackground = true }.Start();
+        for (int i = 0; i < 100; i++)
+        {
+            try { new TcpClient("127.0.0.1", port).Dispose(); break; }
+            catch (SocketException) { Thread.Sleep(50); }
+        }
+        return server = "http://127.0.0.1:" + port;
+    }
+}
