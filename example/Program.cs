@@ -16,6 +16,8 @@ public static class Program
     public static void Main()
     {
         CultureInfo.DefaultThreadCurrentCulture = CultureInfo.CurrentCulture = CultureInfo.InvariantCulture;
+        if (Environment.GetEnvironmentVariable("GAME_SERVER_URL") == null)
+            Environment.SetEnvironmentVariable("GAME_SERVER_URL", "http://127.0.0.1:5080");
         Scenes.Register();
         SceneManager.LoadScene("main");
         Engine.Frame();
