@@ -125,6 +125,7 @@ public class StartUp : MonoBehaviour {
         }
         GlobalVars.dm.AfterLoad();
         GlobalVars.dm.SaveData ();
+        GlobalVars.dm.SaveData ("backup");
     }
 
 	public void CheckForceLoad(JSonObject result){
