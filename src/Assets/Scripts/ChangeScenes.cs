@@ -15,6 +15,7 @@ public class ChangeScenes : MonoBehaviour {
 	public void LoadXMainscene () {
 		GlobalVars.dm.SaveData ();
 		DestroyImmediate (GameObject.Find ("Data"));
+		DestroyImmediate (GlobalVars.fl);
 		SceneManager.LoadScene ("main");
 	}
 }
