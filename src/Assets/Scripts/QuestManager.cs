@@ -135,8 +135,8 @@ public class QuestManager : MonoBehaviour
             questFinished.SetActive(false);
             if(realQuest > 8 && realQuest < 13)
             {
-                adBtn.GetComponentInChildren<Text>().text = Loca.GetString("questad.button" + (realQuest - 9));
                 adBtn.SetActive(true);
+                adBtn.GetComponentInChildren<Text>().text = Loca.GetString("questad.button" + (realQuest - 9));
                 if (!Advertisement.IsReady())
                 {
                     if (skipAd)
