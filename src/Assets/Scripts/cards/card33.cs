@@ -20,8 +20,8 @@ public class card33 : cardBase {
 		CountryEffect eff = new CountryEffect ();
 		eff.id = 7;
 
-		if (dm.countries [targetID].hasEffect (5)) {
-			dm.countries [targetID].getEffect (5).endTime += 216000000000;
+		if (dm.countries [targetID].hasEffect (7)) {
+			dm.countries [targetID].getEffect (7).endTime += 216000000000;
 		} else {
 			eff.endTime = System.DateTime.Now.Ticks + 216000000000;
 			dm.data.countryD [targetID].effects.Add (eff);
