@@ -270,8 +270,8 @@ public class MoveArmy : MonoBehaviour {
 		if (defender.data.playerCountry) {
 			if (attacker.data.infection < 1) {
 				defender.data.army1 += defender.data.army2;
+				defender.data.army2 = 0;
 			}
-			defender.data.army2 = 0;
 			defender.RefreshDisplay ();
 		}
 		attackerTxt.GetComponent<Text> ().text = string.Empty;
@@ -304,7 +304,7 @@ public class MoveArmy : MonoBehaviour {
 		if (attacker.data.playerCountry) {
 			attBonus = attBonus * (1 + (dm.data.playerD.talents [8] * GlobalVars.talentValues [8]) / 100f);
 		}
-		float balance = attacker.data.army2 * attBonus / defender.data.army1 * defBonus;
+		float balance = attacker.data.army2 * attBonus / (defender.data.army1 * defBonus);
 		if (defender.data.startArmyTurns == 0 && balance > 0.8f) { // this is to take into account that payer may have lost a battle recently and drained the defender
 			defender.data.startArmy1 = defender.data.army1;
 			if (defender.data.army1 < 30)
