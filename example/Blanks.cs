@@ -22,7 +22,7 @@ public static class Blanks
         ["treasureImg"] = new[] { typeof(Image) }, ["talentAvailable"] = new[] { typeof(Image) }, ["slider"] = new[] { typeof(Slider) },
         ["treasure"] = new[] { typeof(Image), typeof(Text), typeof(CanvasRenderer) }, ["shopBtn"] = new[] { typeof(Button), typeof(Animation) },
         ["cardBacks"] = new[] { typeof(Animation) }, ["cards"] = new[] { typeof(FillInCard), typeof(Animation) },
-        ["questBtns"] = new[] { typeof(Button), typeof(Image) }, ["attUnit"] = new[] { typeof(Animation) },
+        ["questBtns"] = new[] { typeof(Button), typeof(Image) }, ["attUnit"] = new[] { typeof(Animation) }, ["cardPreview"] = new[] { typeof(Image) },
         [nameof(CloseClick)] = new[] { typeof(Image), typeof(Button) }, [nameof(Button)] = new[] { typeof(Image), typeof(Text) },
         [nameof(Slider)] = new[] { typeof(Image) },
     };
@@ -42,7 +42,7 @@ public static class Blanks
         "confirmCardDeploy countrySelectPanel cardDescription countrySelectPanel countryError countrySelectPanel cardPreview countrySelectPanel " +
         "questTitle questInfos questDescription questInfos questProgress questInfos rewardIcon questInfos rewardAmount questInfos " +
         "claimBtn questInfos tutBtn questInfos adBtn questInfos adText questInfos treasureImg questInfos questFinished questInfos " +
-        "container shopPanel showGold shopPanel showBooster shopPanel showCash shopPanel showCMD shopPanel priceTags shopPanel " +
+        "showGold shopPanel showBooster shopPanel showCash shopPanel showCMD shopPanel priceTags shopPanel " +
         "goldPackages shopPanel saleBanners shopPanel discountTimer shopPanel detailsTitle itemDetails detailsDesc itemDetails " +
         "detailsPrice itemDetails detailsImg itemDetails detailCostImgs itemDetails buyBtn itemDetails timeLeft offerPopup " +
         "fillBigCard detailView removeBtn detailView destroyPanel detailView destroyRes destroyPanel destroyResTxt destroyPanel " +

@@ -39,7 +39,6 @@ public class Country : MonoBehaviour {
 			army.OnDrag (countryID);
 			army.OnDrop ();
 		} else {
-			GlobalVars.mc.StartDrag ();
 			GlobalVars.mc.OpenCountry (countryID);
 		}
 	}

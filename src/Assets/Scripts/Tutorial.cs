@@ -114,6 +114,7 @@ public class Tutorial : MonoBehaviour
             if (dm.data.playerD.currentQuests[0] == -1)
             {
                 dm.data.playerD.currentQuests[0] = 4;
+                GlobalVars.cm.CreateHand(); // the first campaign stays in this scene: its hand is dealt now, shown at PlayCardStep
             }
             if (dm.data.playerD.currentQuests[0] != 4)
             {
