@@ -9,7 +9,7 @@ public class MapTests
     static string Do(params string[] c) => World.Do(c);
 
     // A new campaign past the tutorial (its guards off), the advisor's bubble closed, CMD to spend.
-    public static void Campaign()
+    internal static void Campaign()
     {
         World.NewGame();
         PlayerPrefs.SetInt("tutorial", 0);
@@ -29,7 +29,7 @@ public class MapTests
     static string Attack(int target) => Do($"click Country{target} Clicked", "click Player ConfirmAction", "wait 1", "show Player");
 
     // Makes the events of a type fall due and runs a frame.
-    public static void Due(string type)
+    internal static void Due(string type)
     {
         foreach (BaseEvent e in World.Pd.events) if (e.type == type) e.timeStamp = System.DateTime.Now.Ticks - 1;
         GlobalVars.eh.SortEvents();

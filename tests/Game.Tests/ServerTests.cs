@@ -1,7 +1,4 @@
 using System.Collections;
-using System.Net;
-using System.Net.Sockets;
-using System.Reflection;
 using UnityEngine;
 using Xunit;
 
@@ -9,22 +6,9 @@ using Xunit;
 public class ServerTests
 {
     // A server stand-in of its own (empty, or with the given state.json) that the game talks to from now on.
-    public static void OwnServer(string state = null)
+    internal static void OwnServer(string state = null)
     {
-        string dir = Directory.CreateTempSubdirectory("server").FullName;
-        if (state != null) File.WriteAllText(Path.Combine(dir, "state.json"), state);
-        var probe = new TcpListener(IPAddress.Loopback, 0);
-        probe.Start();
-        int port = ((IPEndPoint)probe.LocalEndpoint).Port;
-        probe.Stop();
-        var main = Assembly.Load("GameServer").EntryPoint;
-        new Thread(() => main.Invoke(null, new object[] { new[] { port.ToString(), dir } })) { IsBackground = true }.Start();
-        for (int i = 0; i < 100; i++)
-        {
-            try { new TcpClient("127.0.0.1", port).Dispose(); break; }
-            catch (SocketException) { Thread.Sleep(50); }
-        }
-        Environment.SetEnvironmentVariable("GAME_SERVER_URL", "http://127.0.0.1:" + port);
+        Environment.SetEnvironmentVariable("GAME_SERVER_URL", World.StartServer(state));
     }
 
     // Runs one of the game's server calls to its answer.
@@ -35,7 +19,7 @@ public class ServerTests
     }
 
     // The server's answer to a name for a player.
-    public static string Name(string name, string user)
+    internal static string Name(string name, string user)
     {
         string answer = "none";
         World.Pd.userServerID = user;

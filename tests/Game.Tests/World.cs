@@ -59,15 +59,18 @@ public static class World
         return output.ToString();
     }
 
-    // The server stand-in, started once in this process on a free port with its own data folder.
-    public static string Server()
+    // The server stand-in, started once in this process.
+    public static string Server() => server ??= StartServer();
+
+    // A server stand-in of its own (empty, or with the given state.json), on a free port with its own data folder.
+    public static string StartServer(string state = null)
     {
-        if (server != null) return server;
+        string dir = Directory.CreateTempSubdirectory("server").FullName;
+        if (state != null) File.WriteAllText(Path.Combine(dir, "state.json"), state);
         var probe = new TcpListener(System.Net.IPAddress.Loopback, 0);
         probe.Start();
         int port = ((System.Net.IPEndPoint)probe.LocalEndpoint).Port;
         probe.Stop();
-        string dir = Directory.CreateTempSubdirectory("server").FullName;
         var main = Assembly.Load("GameServer").EntryPoint;
         new Thread(() => main.Invoke(null, new object[] { new[] { port.ToString(), dir } })) { IsBackground = true }.Start();
         for (int i = 0; i < 100; i++)
@@ -75,6 +78,6 @@ public static class World
             try { new TcpClient("127.0.0.1", port).Dispose(); break; }
             catch (SocketException) { Thread.Sleep(50); }
         }
-        return server = "http://127.0.0.1:" + port;
+        return "http://127.0.0.1:" + port;
     }
 }
