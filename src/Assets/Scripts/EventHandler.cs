@@ -223,7 +223,7 @@ public class EventHandler : MonoBehaviour
         }
     }
 
-    // one turn: CMD, income, troops of the player's countries, turn counter
+    // one turn: CMD, income, troops of the player's countries, turn counter (Player.RefreshDisplay shows the income)
     private void Turn(CMDEvent e)
     {
         Player_Data_v2 pd = dm.data.playerD;
@@ -231,7 +231,6 @@ public class EventHandler : MonoBehaviour
 
         float growth = troopsPerIncome * (1f + pd.talents[1] * GlobalVars.talentValues[1] / 100f) * GlobalVars.cm.GetEnlistBonus();
         long earned = 0;
-        pd.overallIncome = 0;
         foreach (Country c in dm.countries)
         {
             if (c.data.playerCountry)
@@ -242,7 +241,6 @@ public class EventHandler : MonoBehaviour
                     factor += 0.25f;
                 }
                 int income = Mathf.RoundToInt(c.data.income * factor);
-                pd.overallIncome += income;
                 earned += HasEffect(c.data, 6, e.timeStamp) ? 2 * income : income;
 
                 float troops = c.data.income * growth;
@@ -505,12 +503,7 @@ public class EventHandler : MonoBehaviour
 
     public int GetSecondsOfEventType(string type)
     {
-        BaseEvent e = Find(type);
-        if (e == null)
-        {
-            return 0;
-        }
-        return (int)Math.Max(0, (e.timeStamp - DateTime.Now.Ticks) / TimeSpan.TicksPerSecond);
+        return SecondsLeft(Find(type));
     }
 
     public int[] GetSpyCooldowns()
@@ -518,13 +511,15 @@ public class EventHandler : MonoBehaviour
         int[] cds = new int[3];
         for (int i = 0; i < 3; i++)
         {
-            SpyEvent e = FindSpy(i);
-            if (e != null)
-            {
-                cds[i] = (int)Math.Max(0, (e.timeStamp - DateTime.Now.Ticks) / TimeSpan.TicksPerSecond);
-            }
+            cds[i] = SecondsLeft(FindSpy(i));
         }
         return cds;
+    }
+
+    // seconds until the event falls due, 0 when it is due or there is none
+    private static int SecondsLeft(BaseEvent e)
+    {
+        return e == null ? 0 : (int)Math.Max(0, (e.timeStamp - DateTime.Now.Ticks) / TimeSpan.TicksPerSecond);
     }
 
     public BuildEvent GetBuildEventByCountry(int countryID)
