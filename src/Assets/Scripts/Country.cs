@@ -95,9 +95,8 @@ public class Country : MonoBehaviour {
 			col = GlobalVars.playerColor;
 			army = string.Format ("{0:n0}", data.army1);
 		} else {
-			Color enemy = GlobalVars.enemyColor;
 			float t = RelationLevel () / 5f;
-			col = new Color (1f + (enemy.r - 1f) * t, 1f + (enemy.g - 1f) * t, 1f + (enemy.b - 1f) * t);
+			col = Color.Lerp (Color.white, GlobalVars.enemyColor, t);
 			if (t > 0.5f)
 				txtCol = Color.white;
 			if (data.spyLevel > 0)
@@ -109,8 +108,7 @@ public class Country : MonoBehaviour {
 			col = GlobalVars.zombieColor;
 			txtCol = Color.white;
 		} else if (data.infection > 0f) {
-			Color zombie = GlobalVars.zombieColor;
-			col = new Color (col.r + (zombie.r - col.r) * data.infection, col.g + (zombie.g - col.g) * data.infection, col.b + (zombie.b - col.b) * data.infection);
+			col = Color.Lerp (col, GlobalVars.zombieColor, data.infection);
 		}
 		GetComponent<Image> ().color = col;
 		buttons [0].SetActive (true);
