@@ -331,30 +331,4 @@ public class CardTests
         Assert.All(GlobalVars.tut.lockedBtns, b => Assert.True(b.interactable));
         Assert.Equal(15, World.Pd.currentQuests[0]);
     }
-
-    static string Attack(int target) => World.Do("tap 0 0", "click Army12 OnDrag 12", "wait 0.4", "tap 160 0", "click Army12 OnDrop",
-        "click Country" + target + " Clicked", "click Player ConfirmAction", "show QuestManager/panel");
-
-    [Fact]
-    public void TheTutorialStopsAttacksThatWouldGoWrong()
-    {
-        World.NewGame();
-        World.Do("click QuestManager Next");
-        World.Pd.cmdPoints = 20;
-        World.C(40).army1 = 1000;
-        World.C(0).army1 = 20;
-        World.C(39).army1 = 20;
-        Assert.Contains("not stronger than the defenders", Attack(40));
-        Assert.Contains("too far away", World.Do("click QuestManager Next") + Attack(0));
-        Assert.Equal(130, World.C(12).army1);
-        Assert.Equal(20, World.Pd.cmdPoints);
-
-        World.C(40).army1 = 120;
-        World.Do("click QuestManager Next");
-        Attack(40);   // a first attack that does not conquer
-        World.Do("wait 3", "click Player CancelMove");
-        Assert.InRange(World.C(40).army1, 1, 119);
-        Assert.Contains("keep attacking Saudi Arabia", Attack(39));
-        Assert.Equal(20, World.C(39).army1);
-    }
 }

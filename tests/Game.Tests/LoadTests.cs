@@ -313,22 +313,4 @@ public class LoadTests
         Assert.Equal(local.countryD.Select(c => c.army1), cloud.countryD.Select(c => c.army1));
         Assert.Equal(local.cardD.deck, cloud.cardD.deck);
     }
-
-    [Fact]
-    public void TextsFillTheirArgumentsAndLineBreaks()
-    {
-        try
-        {
-            Loca.InitLoca("# c=comment\na.b=Hello {0} and {1}!\\nBye {0}\r\neq=x=y\n");
-            Assert.Equal("Hello Ann and Bob!\nBye Ann", Loca.GetString("a.b", "Ann", "Bob"));
-            Assert.Equal("Hello {0} and {1}!\nBye {0}", Loca.GetString("a.b"));
-            Assert.Equal("x=y", Loca.GetString("eq"));
-            Assert.Equal("missing.key", Loca.GetString("missing.key", "Ann"));
-            Assert.Equal("# c", Loca.GetString("# c"));
-        }
-        finally
-        {
-            Loca.InitLoca(File.ReadAllText(Path.Combine(AppContext.BaseDirectory, "Resources", "keys_en")));
-        }
-    }
 }

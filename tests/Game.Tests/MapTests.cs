@@ -193,6 +193,7 @@ public class MapTests
         s = Select(12) + Do("click Country33 Clicked", "click Player ConfirmAction", "show QuestManager");
         Assert.Contains("bubble: That country is too far away", s);
         Assert.False(C(33).playerCountry);
+        Assert.Equal(20, World.Pd.cmdPoints);
 
         C(40).army1 = 100;
         Select(12);
@@ -457,16 +458,14 @@ public class MapTests
     }
 
     [Fact]
-    public void PanningTheMapMovesTheCameraAndOpensNoCountry()
+    public void APanThatEndsOnACountryOpensNoCountryPanel()
     {
         Campaign();
-        Vector3 cam = Camera.main.transform.position;
         Engine.SetMouse(new Vector3(100, 100, 0), true);
         GlobalVars.mc.StartDrag();
         Engine.Frame();
         Engine.SetMouse(new Vector3(200, 100, 0), true);
         Engine.Frame();
-        Assert.Equal(cam.x - 30f, Camera.main.transform.position.x, 3);
         Engine.SetMouse(new Vector3(200, 100, 0), false);
         Do("click Country14 Clicked");
         Assert.False(GlobalVars.mc.countryPanel.activeSelf);

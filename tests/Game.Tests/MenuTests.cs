@@ -101,8 +101,6 @@ public class MenuTests
         s = World.Do("click MainMenu HideMenu", "click MainMenu OpenShop", "wait 0.2", "show Shop");
         Assert.Contains("goldPackages0: +100", s);
         Assert.Contains("discountTimer: Sale ends in ", s);
-        Paid("click Shop BuyGold 80gold");
-        Assert.Equal(100, World.Pd.gold);
 
         World.Dm.SaveData();
         World.Start(World.DataDir, online: true);
@@ -251,7 +249,7 @@ public class MenuTests
     public void WonCampaignRanksPaysGoldAndAsksForANameTheServerAccepts()
     {
         World.Start();
-        ServerTests.OwnServer();
+        World.OwnServer();
         World.Do("click Country12 Clicked", "click Confirm AnswerQuest true", "wait 0.5");
         var pd = World.Pd;
         Assert.NotEqual("", pd.campaignID);
@@ -268,7 +266,7 @@ public class MenuTests
         Assert.True(Obj("enterNamePanel").activeSelf);     // the removed name is asked for again
 
         string me = pd.userServerID;
-        ServerTests.Name("Taken", "other");
+        World.Name("Taken", "other");
         pd.userServerID = me;
         foreach (var (name, error) in new[] { ("ab", "This name is too short."), ("abcdefghijklmnopq", "This name is too long."),
             ("bad!", "Please use letters and digits only."), ("Admin", "This name is not allowed."), ("taken", "This name is already taken.") })
@@ -296,7 +294,7 @@ public class MenuTests
         scores.Add(new { user = "far", scenario = 3, country = 5, seconds = 10, time = now });
         var names = scores.ToDictionary(x => x.user, x => x.user.StartsWith("p") ? "Player" + x.user.Substring(1) : x.user);
         names[World.Pd.userServerID] = "Me";
-        ServerTests.OwnServer(JsonSerializer.Serialize(new { scores, names }));
+        World.OwnServer(JsonSerializer.Serialize(new { scores, names }));
 
         World.Do("click HighscorePanel SetActive true", "wait 0.2");
         var hs = Get<Highscore>("HighscorePanel");

@@ -80,4 +80,20 @@ public static class World
         }
         return "http://127.0.0.1:" + port;
     }
+
+    // A server stand-in of its own (empty, or with the given state.json) that the game talks to from now on.
+    internal static void OwnServer(string state = null)
+    {
+        Environment.SetEnvironmentVariable("GAME_SERVER_URL", StartServer(state));
+    }
+
+    // The server's answer to a name for a player, through the game's own call.
+    internal static string Name(string name, string user)
+    {
+        string answer = "none";
+        Pd.userServerID = user;
+        GlobalVars.com.StartCoroutine(GlobalVars.com.SendPlayerName(name, r => answer = r));
+        Do("wait 0.1");
+        return answer;
+    }
 }
