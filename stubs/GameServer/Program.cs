@@ -8,9 +8,9 @@ using System.Text.Encodings.Web;
 using System.Text.Json;
 using System.Web;
 
-int port = int.Parse(args.Length > 0 ? args[0] : Environment.GetEnvironmentVariable("GAME_SERVER_PORT") ?? "5080");
-string dir = args.Length > 1 ? args[1] : Environment.GetEnvironmentVariable("GAME_SERVER_DATA") ?? "serverdata";
-string newsFile = Environment.GetEnvironmentVariable("GAME_SERVER_NEWS") ?? Path.Combine(AppContext.BaseDirectory, "news.json");
+int port = int.Parse(args.Length > 0 ? args[0] : "5080");
+string dir = args.Length > 1 ? args[1] : "serverdata";
+string newsFile = Path.Combine(AppContext.BaseDirectory, "news.json");
 string stateFile = Path.Combine(dir, "state.json");
 var jsonOptions = new JsonSerializerOptions { Encoder = JavaScriptEncoder.UnsafeRelaxedJsonEscaping };
 string[] blocked = { "admin", "moderator", "support", "fuck", "shit" };
@@ -55,14 +55,11 @@ Answer Handle(string path, NameValueCollection f, long now)
     {
         case "updates":
             var updates = new List<Answer>();
-            if (f["what"] is "all" or "save")
+            if (f["what"] == "all")
             {
                 updates.Add(state.saves.TryGetValue(user, out Save status)
                     ? new Answer(200000, "save", Json(new { status.index, status.forceload }))
                     : new Answer(200101, "save", string.Empty));
-            }
-            if (f["what"] is "all" or "news")
-            {
                 updates.Add(new Answer(200000, "news", News(now)));
             }
             return new Answer(200000, "updates", Json(new { responses = updates }));
