@@ -240,7 +240,7 @@ public class LoadTests
     {
         World.NewGame(12);
         World.Pd.playerName = "Zoë";
-        GlobalVars.eh.AddBuildEvent(12, 2, true, 600);
+        GlobalVars.eh.AddBuildEvent(12, 2, 600);
         World.C(5).effects.Add(new CountryEffect { id = 3, endTime = 99 });
         World.Dm.SaveData();
         var saved = World.Dm.data;

@@ -306,15 +306,8 @@ public class EventHandler : MonoBehaviour
             return;
         }
         UnitData unit = dm.unitTypes[b.unitID];
-        if (b.building)
-        {
-            cd.buildingLevels[b.unitID]++;
-            cd.income += unit.income;
-        }
-        else
-        {
-            cd.army1 += Mathf.RoundToInt(unit.cost * troopsPerIncome);
-        }
+        cd.buildingLevels[b.unitID]++;
+        cd.income += unit.income;
         Debug.Log("Built " + b.unitID + " in " + b.countryID);
     }
 
@@ -535,12 +528,12 @@ public class EventHandler : MonoBehaviour
         Schedule(e);
     }
 
-    public void AddBuildEvent(int countryID, int unitID, bool building, int durationSeconds)
+    public void AddBuildEvent(int countryID, int unitID, int durationSeconds)
     {
         BuildEvent e = new BuildEvent();
         e.countryID = countryID;
         e.unitID = unitID;
-        e.building = building;
+        e.building = true;
         e.timeStamp = DateTime.Now.Ticks + durationSeconds * TimeSpan.TicksPerSecond;
         Schedule(e);
         RefreshBuildTimestamps();

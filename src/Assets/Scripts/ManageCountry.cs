@@ -107,7 +107,7 @@ public class ManageCountry : MonoBehaviour {
 		long cost = BuildCost (c, unitID);
 		if (c.data.playerCountry && Unlocked (c, unitID) && dm.data.playerD.cash >= cost && GlobalVars.eh.GetBuildEventByCountry (openID) == null) {
 			GlobalVars.pl.ChangeCash (-cost);
-			GlobalVars.eh.AddBuildEvent (openID, unitID, true, dm.unitTypes [unitID].buildTime);
+			GlobalVars.eh.AddBuildEvent (openID, unitID, dm.unitTypes [unitID].buildTime);
 			Debug.Log ("Build " + unitID + " in " + openID + " for " + cost);
 			dm.SaveData ();
 			RefreshPanel ();
