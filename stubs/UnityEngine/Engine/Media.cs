@@ -66,8 +66,6 @@ namespace UnityEngine
         public string text { get; set; } = "";
     }
 
-    public class Shader : Object { }
-
     public class Texture : Object
     {
         public int width { get; protected set; }
@@ -92,7 +90,6 @@ namespace UnityEngine
     public class Material : Object
     {
         public Material() { }
-        public Material(Shader shader) { }
         public Material(Material source) { mainTexture = source?.mainTexture; name = source?.name; }
         public Texture mainTexture { get; set; }
     }
@@ -138,11 +135,10 @@ namespace UnityEngine
     {
         private float rate = 10f;
         private Color startColor = Color.white;
-        public int particleCount { get; private set; }
 
         public EmissionModule emission => new EmissionModule(this);
         public MainModule main => new MainModule(this);
-        public void Emit(int count) => particleCount += count;
+        public void Emit(int count) { }
 
         // Module structs write through to their particle system, as in Unity.
         public struct EmissionModule

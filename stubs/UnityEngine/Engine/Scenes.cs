@@ -38,8 +38,6 @@ namespace UnityEngine.SceneManagement
             return op;
         }
 
-        public static Scene GetActiveScene() => active;
-
         internal static void LoadPending()
         {
             if (pending is not { } p) return;
