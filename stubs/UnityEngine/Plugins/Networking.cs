@@ -29,10 +29,7 @@ namespace UnityEngine.Networking
         public string text => data == null ? null : Encoding.UTF8.GetString(data);
     }
 
-    public class UnityWebRequestAsyncOperation : AsyncOperation
-    {
-        public UnityWebRequest webRequest { get; internal set; }
-    }
+    public class UnityWebRequestAsyncOperation : AsyncOperation { }
 
     public class UnityWebRequest : IDisposable
     {
@@ -42,15 +39,12 @@ namespace UnityEngine.Networking
         private byte[] body;
         private string contentType;
 
-        public string url { get; set; }
-        public string method { get; set; }
-        public int timeout { get; set; }
+        public string url { get; private set; }
+        public string method { get; private set; }
         public DownloadHandler downloadHandler { get; set; } = new DownloadHandler();
 
-        public long responseCode { get; private set; }
         public string error { get; private set; }
         public Result result { get; private set; } = Result.InProgress;
-        public bool isDone { get; private set; }
 
         public static UnityWebRequest Post(string uri, WWWForm formData) => new UnityWebRequest
         {
@@ -67,13 +61,11 @@ namespace UnityEngine.Networking
                     request.Content = new ByteArrayContent(body);
                     request.Content.Headers.TryAddWithoutValidation("Content-Type", contentType);
                 }
-                using var cts = new System.Threading.CancellationTokenSource(timeout > 0 ? timeout * 1000 : System.Threading.Timeout.Infinite);
-                using HttpResponseMessage response = client.Send(request, cts.Token);
-                responseCode = (long)response.StatusCode;
+                using HttpResponseMessage response = client.Send(request);
                 downloadHandler.data = response.Content.ReadAsByteArrayAsync().GetAwaiter().GetResult();
                 result = response.IsSuccessStatusCode ? Result.Success : Result.ProtocolError;
                 if (!response.IsSuccessStatusCode)
-                    error = "HTTP/1.1 " + responseCode + " " + response.ReasonPhrase;
+                    error = "HTTP/1.1 " + (int)response.StatusCode + " " + response.ReasonPhrase;
             }
             catch (Exception e) when (e is HttpRequestException || e is OperationCanceledException || e is InvalidOperationException || e is UriFormatException)
             {
@@ -81,8 +73,7 @@ namespace UnityEngine.Networking
                 error = e is OperationCanceledException ? "Request timeout" : "Cannot connect to destination host";
                 Debug.Log("[web] " + method + " " + url + ": " + e.Message);
             }
-            isDone = true;
-            return new UnityWebRequestAsyncOperation { webRequest = this, isDone = true };
+            return new UnityWebRequestAsyncOperation { isDone = true };
         }
 
         // Unity frees the native request here; this one holds nothing to free.

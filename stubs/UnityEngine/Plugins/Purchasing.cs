@@ -7,21 +7,15 @@ using System.Text.Json;
 
 namespace UnityEngine.Purchasing
 {
-    // The test switch and the store's price list.
+    // The test switch.
     public static class StoreStandIn
     {
         // Only tests set this: while true, InitiatePurchase completes the purchase and the validator accepts its receipt.
         public static bool PurchasesSucceed;
-
-        // Prices the store quotes (localizedPriceString); products not listed show "n/a".
-        public static Dictionary<string, string> Prices = new Dictionary<string, string>
-        {
-            { "80gold", "$0.99" }, { "500gold", "$4.99" }, { "1200gold", "$9.99" }, { "2500gold", "$19.99" }, { "6500gold", "$49.99" },
-        };
     }
 
-    public enum ProductType { Consumable, NonConsumable, Subscription }
-    public enum PurchaseProcessingResult { Complete, Pending }
+    public enum ProductType { Consumable }
+    public enum PurchaseProcessingResult { Complete }
     public enum InitializationFailureReason { PurchasingUnavailable, NoProductsAvailable, AppNotKnown }
     public enum PurchaseFailureReason { PurchasingUnavailable, ExistingPurchasePending, ProductUnavailable, SignatureInvalid, UserCancelled, PaymentDeclined, DuplicateTransaction, Unknown }
 
@@ -62,10 +56,16 @@ namespace UnityEngine.Purchasing
 
     public class Product
     {
+        // Prices the store quotes (localizedPriceString); products not listed show "n/a".
+        private static readonly IReadOnlyDictionary<string, string> prices = new Dictionary<string, string>
+        {
+            { "80gold", "$0.99" }, { "500gold", "$4.99" }, { "1200gold", "$9.99" }, { "2500gold", "$19.99" }, { "6500gold", "$49.99" },
+        };
+
         internal Product(ProductDefinition definition)
         {
             this.definition = definition;
-            metadata = new ProductMetadata(StoreStandIn.Prices.TryGetValue(definition.id, out string p) ? p : "n/a");
+            metadata = new ProductMetadata(prices.TryGetValue(definition.id, out string p) ? p : "n/a");
         }
         public ProductDefinition definition { get; }
         public ProductMetadata metadata { get; }

@@ -12,7 +12,6 @@ namespace UnityEngine.SocialPlatforms
 
     public interface ILocalUser : IUserProfile
     {
-        bool authenticated { get; }
         void Authenticate(Action<bool> callback);
     }
 
@@ -26,7 +25,6 @@ namespace UnityEngine.SocialPlatforms
     internal class LocalUserStandIn : ILocalUser
     {
         public string userName => "";
-        public bool authenticated => false;
 
         public void Authenticate(Action<bool> callback)
         {
