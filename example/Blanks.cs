@@ -19,7 +19,7 @@ public static class Blanks
         ["talentDetails"] = new[] { typeof(CloseClick) }, ["attackerUnit"] = new[] { typeof(Image), typeof(Text), typeof(Animation) },
         ["attackerTxt"] = new[] { typeof(Text), typeof(Animation) }, ["defenderTxt"] = new[] { typeof(Text), typeof(Animation) },
         ["cardNumber"] = new[] { typeof(Text) }, ["noCardsLeft"] = new[] { typeof(Text) }, ["adBtn"] = new[] { typeof(Button) },
-        ["treasureImg"] = new[] { typeof(Image) }, ["talentAvailable"] = new[] { typeof(Image) }, ["slider"] = new[] { typeof(Slider), typeof(SplitArmies) },
+        ["treasureImg"] = new[] { typeof(Image) }, ["talentAvailable"] = new[] { typeof(Image) }, ["slider"] = new[] { typeof(Slider) },
         ["treasure"] = new[] { typeof(Image), typeof(Text), typeof(CanvasRenderer) }, ["shopBtn"] = new[] { typeof(Button), typeof(Animation) },
         ["cardBacks"] = new[] { typeof(Animation) }, ["cards"] = new[] { typeof(FillInCard), typeof(Animation) },
         ["questBtns"] = new[] { typeof(Button), typeof(Image) }, ["attUnit"] = new[] { typeof(Animation) }, ["cardPreview"] = new[] { typeof(Image) },

@@ -1,5 +1,6 @@
 // The start: loads the main scene, runs frames and reads commands, one a line, from standard input (# comments):
-// scene NAME | click OBJECT [Component.]METHOD [ARG...] | type OBJECT TEXT | tap X Y | wait SECONDS | show [OBJECT] | quit
+// scene NAME | click OBJECT [Component.]METHOD [ARG...] | slide OBJECT VALUE | pick OBJECT INDEX | type OBJECT TEXT | tap X Y |
+// wait SECONDS | pause | show [OBJECT] | quit
 // OBJECT is a GameObject's name (a copy's "(Clone)" may be left out), NAME#N the N-th one (from 0), or a path a/b/c.
 using System;
 using System.Collections.Generic;
@@ -44,12 +45,15 @@ public static class Program
                     try { Click(w[1], w[2], w.Skip(3).ToArray()); }
                     finally { Engine.Frame(); }
                     break;
+                case "slide": Move<Slider>(w[1], s => s.value = float.Parse(w[2])); break;
+                case "pick": Move<Dropdown>(w[1], d => d.value = int.Parse(w[2])); break;
                 case "type":
                     Find(w[1], false).GetComponent<InputField>().text = string.Join(" ", w.Skip(2));
                     Engine.Frame();
                     break;
                 case "tap": Tap(new Vector3(float.Parse(w[1]), float.Parse(w[2]), 0f)); break;
                 case "wait": Engine.Run(float.Parse(w[1])); break;
+                case "pause": Engine.Pause(true); Engine.Frame(); Engine.Pause(false); Engine.Frame(); break;
                 case "show": Show(w.Length > 1 ? Find(w[1], false) : null); break;
                 case "quit": return false;
                 default: Console.WriteLine("! unknown command: " + w[0]); break;
@@ -84,31 +88,28 @@ public static class Program
         return found.g ?? throw new Exception("no active object " + name + (hash > 0 ? "#" + n : ""));
     }
 
-    // What a tap on a button wired to METHOD does; SetActive reaches inactive objects too (a button showing a panel).
+    // What a tap on the control wired to METHOD does (Wiring): all its listeners in order, nothing when it is not interactable.
+    // SetActive reaches inactive objects too (a button showing a panel).
     static void Click(string name, string method, string[] args)
     {
-        string comp = null;
-        int dot = method.LastIndexOf('.');
-        if (dot > 0) { comp = method.Substring(0, dot); method = method.Substring(dot + 1); }
-        var g = Find(name, method == "SetActive");
-        var targets = new List<object>();
-        if (comp == null || comp == "GameObject") targets.Add(g);
-        targets.AddRange(g.GetComponents<Component>().Where(c => comp == null || c.GetType().Name == comp));
-        foreach (var target in targets)
-            foreach (var m in target.GetType().GetMethods(BindingFlags.Public | BindingFlags.Instance))
-            {
-                var ps = m.GetParameters();
-                if (m.Name != method || args.Length > ps.Length || ps.Skip(args.Length).Any(p => !p.IsOptional)) continue;
-                var values = new object[ps.Length];
-                for (int i = 0; i < ps.Length; i++)
-                {
-                    var pt = ps[i].ParameterType;
-                    values[i] = i >= args.Length ? ps[i].DefaultValue : pt.IsEnum ? Enum.Parse(pt, args[i]) : Convert.ChangeType(args[i], pt);
-                }
-                m.Invoke(target, values);
-                return;
-            }
-        throw new Exception("no public method " + (comp != null ? comp + "." : "") + method + " with " + args.Length + " arguments on " + name);
+        var g = Find(name, method.EndsWith("SetActive"));
+        var wire = Wiring.Find(g, method, args) ?? throw new Exception("not wired: " + string.Join(" ", new[] { name, method }.Concat(args)));
+        Usable(wire.control);
+        Wiring.Run(wire);
+    }
+
+    // A slider moved or a dropdown item picked: its onValueChanged runs what the scene wires to it.
+    static void Move<T>(string name, Action<T> set) where T : Selectable
+    {
+        var c = Find(name, false).GetComponent<T>();
+        Usable(c.gameObject);
+        set(c);
+        Engine.Frame();
+    }
+
+    static void Usable(GameObject control)
+    {
+        if (control != null && control.GetComponent<Selectable>() is Selectable s && !s.interactable) throw new Exception("not interactable: " + control.name);
     }
 
     // A press and a release at a screen point; the press reaches the map's pointer-down handlers (its EventTrigger in Unity).
@@ -126,16 +127,22 @@ public static class Program
         Engine.Frame();
     }
 
-    // path: text for every active text with something in it.
+    // path: text for every active text with something in it; a control that is not interactable says so.
     static void Show(GameObject from)
     {
         var list = from == null ? All(false) : Walk(from.transform, Path(from.transform.parent), false);
         foreach (var (g, path) in list)
+        {
+            string off = g.GetComponent<Selectable>() is Selectable s && !s.interactable ? " [not interactable]" : null;
             foreach (var c in g.GetComponents<Component>())
             {
                 string text = c switch { Text t => t.text, TMP_Text t => t.text, TextMesh t => t.text, _ => null };
-                if (!string.IsNullOrEmpty(text)) Console.WriteLine(path + ": " + text.Replace("\n", " | "));
+                if (string.IsNullOrEmpty(text)) continue;
+                Console.WriteLine(path + ": " + text.Replace("\n", " | ") + off);
+                off = null;
             }
+            if (off != null) Console.WriteLine(path + ":" + off);
+        }
     }
 
     static string Path(Transform t) => t == null ? null : (t.parent == null ? t.name : Path(t.parent) + "/" + t.name);

@@ -32,7 +32,11 @@ public static class Scenes
     // A static label (ReplaceKey fills it from keys_en), named after what a tap on it does.
     static void Label(GameObject parent, string name, string key) => Child(parent, name, typeof(Text), typeof(ReplaceKey)).GetComponent<ReplaceKey>().key = key;
 
-    static void Fill(params GameObject[] prefabs) => Blanks.Fill(Engine.Roots.Concat(prefabs).ToArray());
+    static void Fill(params GameObject[] prefabs)
+    {
+        Blanks.Fill(Engine.Roots.Concat(prefabs).ToArray());
+        Wiring.Attach();
+    }
 
     // ---- the main scene ----
 
@@ -137,7 +141,13 @@ public static class Scenes
         cm.shopPrefab = Prefabs.Get("Shop");
         cm.scenDeckIconPrefab = Prefabs.Get("ScenarioIcon");
         Obj("BoosterAnimation", typeof(BoosterAnimation));
-        Obj("DeckTutorial", typeof(DeckTutorial)).SetActive(false);
+        var tut = Obj("DeckTutorial", typeof(DeckTutorial));
+        tut.SetActive(false);
+        // the buttons that both scripts hold
+        var dt = tut.GetComponent<DeckTutorial>();
+        dt.clearDeck = cm.clearBtn = Child(g, "clearBtn", typeof(Button)).GetComponent<Button>();
+        dt.shopBtn = cm.shopBtn = Child(g, "shopBtn", typeof(Button), typeof(Animation));
+        dt.boosterBtn = Child(g, "boosterBtn", typeof(Button)).GetComponent<Button>();
         Fill(Prefabs.All());
     }
 

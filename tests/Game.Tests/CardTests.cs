@@ -9,12 +9,10 @@ public class CardTests
     static void Veteran(params int[] deck)
     {
         World.NewGame();
-        PlayerPrefs.SetInt("tutorial", 0);
         for (int i = 0; i < deck.Length; i++) World.Dm.data.cardD.deck[i] = deck[i];
         World.Dm.data.cardD.deckPosition = 0;   // dealt anew on the load
         World.Pd.treasureActive = true;
-        World.Dm.SaveData();
-        World.Start(World.DataDir);
+        World.LeaveTutorial();
     }
 
     static string Play(string card, params string[] then) =>
@@ -128,7 +126,7 @@ public class CardTests
         Play("Card6", "click Country12 Clicked");
         Assert.Contains("countryError: Nothing is being built there.", World.Do("show countrySelectPanel"));
         Assert.False(GlobalVars.cm.confirmCardDeploy.interactable);
-        World.Do("click Player CancelCardAction", "click CanvasWorld OpenCountry 12", "click CanvasWorld Build 0", "click CanvasWorld CloseCountry");
+        World.Do("click Player CancelCardAction", "click Country12 Clicked", "click CanvasWorld Build 0", "click CanvasWorld CloseCountry");
         Assert.NotNull(GlobalVars.eh.GetBuildEventByCountry(12));
 
         Play("Card6", "click Country12 Clicked", "click Player ConfirmApplyCard", "wait 0.5");
@@ -154,7 +152,7 @@ public class CardTests
     {
         Veteran();
         World.Pd.currentQuests = new[] { -1, 1, -1 };
-        World.Do("click QuestManager RefreshButtons");
+        GlobalVars.qm.RefreshButtons();
         Assert.True(GlobalVars.qm.questBtns[0].activeSelf);
         Assert.False(GlobalVars.qm.questBtns[1].activeSelf);
         string info = World.Do("click QuestManager OpenInfos 0", "show questInfos");

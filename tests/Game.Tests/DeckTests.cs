@@ -9,8 +9,9 @@ public class DeckTests
     static void NewCampaign(int tutorial = 0, Action<Card_Data> cards = null)
     {
         World.NewGame();
-        PlayerPrefs.SetInt("tutorial", tutorial);
         cards?.Invoke(World.Dm.data.cardD);
+        World.LeaveTutorial();
+        PlayerPrefs.SetInt("tutorial", tutorial);
         World.Do("click MainMenu NewCampaign", "click MainMenu ResetGame", "click Country20 Clicked", "click Confirm AnswerQuest true", "wait 1");
     }
 
@@ -29,6 +30,7 @@ public class DeckTests
         Assert.Equal("1,2,3,4,5,6,7,8,9,10", Names(World.Do("click CollectionManager ClearDeck", "show deck"), "/Number: "));
         var start = GameObject.Find("startBtn").GetComponent<Button>();
         Assert.False(start.interactable);
+        Assert.Contains("! not interactable: startBtn", World.Do("click CollectionManager BackToGame"));   // an empty deck stays here
         string add = World.Do("click Holder/Card5 OpenDetails", "click deck/Slot Click", "click deck/Slot Click", "click deck/Slot Click", "show CollectionManager");
         Assert.Equal(new[] { 5, 5, -1 }, Cd.deck.Take(3));   // two copies only
         Assert.Contains("noCardsLeft: All your copies of this card are in the deck.", add);
@@ -150,7 +152,7 @@ public class DeckTests
         Assert.Contains("Here is a booster", World.Do("click DeckTutorial/blockInput Close", "show DeckTutorial"));
         Assert.Equal(1, Cd.boosters);
 
-        World.Do("click CollectionManager OpenBooster", "click DeckTutorial BoosterOpened");
+        World.Do("click CollectionManager OpenBooster");   // the booster button's second listener leads the tutorial on
         Assert.Equal(1, Cd.unlockedCards[10]);
         Assert.Equal(1, Cd.unlockedCards[34]);
         Assert.Equal(4, Cd.unlockedCards[0]);

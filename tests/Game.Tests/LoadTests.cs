@@ -90,12 +90,14 @@ public class LoadTests
         }
         string PerkEvents() => string.Join(",", World.Pd.events.Select(e => e.type).Where(t => t is "bonusCMD" or "develop" or "trooploss"));
         Assert.Equal("bonusCMD", PerkEvents());
+        World.Pd.scenarioUnlocked.AddRange(new[] { 1, 2 });   // bought in the shop
+        World.LeaveTutorial();
 
         // a new campaign of each other scenario from the menu (the list: expert, newbie, zombies, classic)
         foreach (var (item, country, perk) in new[] { (1, 1, "develop"), (2, 13, "trooploss"), (3, 0, "") })
         {
-            World.Do("click MainMenu NewCampaign", "click scenarioDD set_value " + item, "click MainMenu ResetGame",
-                "click Country" + country + " Clicked", "click Confirm AnswerQuest true");
+            World.Do("click MainMenu NewCampaign", "pick scenarioDD " + item, "click MainMenu ResetGame",
+                "click Country" + country + " Clicked", "click Confirm AnswerQuest true", "wait 1", "click CollectionManager BackToGame", "wait 3");
             Assert.Equal(country, World.Pd.startCountryID);
             Assert.Equal(perk, PerkEvents());
             near = ByDistance(country);
@@ -211,14 +213,14 @@ public class LoadTests
         World.NewGame(12);
         long index = World.Dm.data.playedIndex;
         File.Delete(SaveFile);
-        Engine.Pause(true);
+        World.Do("pause");
         Assert.True(File.Exists(SaveFile));
         Assert.Equal(index + 1, World.Dm.data.playedIndex);
 
         File.Delete(SaveFile);
-        World.Do("click Player MoveArmyTo 12");
+        MapTests.Select(12);
         Assert.True(GlobalVars.ma.selected);
-        Engine.Pause(true);
+        World.Do("pause");
         Engine.Quit();
         Assert.False(File.Exists(SaveFile));
         World.Do("click Player CancelMove");

@@ -8,19 +8,16 @@ public class MapTests
     static Country_Data C(int id) => World.C(id);
     static string Do(params string[] c) => World.Do(c);
 
-    // A new campaign past the tutorial (its guards off), the advisor's bubble closed, CMD to spend.
+    // A new campaign past the tutorial (its guards off), CMD to spend.
     internal static void Campaign()
     {
-        World.NewGame();
-        PlayerPrefs.SetInt("tutorial", 0);
-        PlayerPrefs.SetInt("tutbtns", 2);
-        Do("click QuestManager Tutorial.Next");
+        World.Veteran();
         World.Pd.cmdPoints = 20;
         World.Pd.currentScenario = 0;
     }
 
     // Holding a country's army, then sliding right: 160 px takes the whole army, 80 half of it.
-    static string Select(int id, int slide = 160)
+    internal static string Select(int id, int slide = 160)
     {
         Engine.SetMouse(new Vector3(), false);   // the finger goes down on the army
         return Do($"click Army{id} OnDrag {id}", "wait 0.4", $"tap {slide} 0", $"click Army{id} OnDrop", "show Player");

@@ -31,7 +31,7 @@ public class MenuTests
     [Fact]
     public void CareerShowsTheLevelAndSpendsTalentPointsUntilNoneAreLeft()
     {
-        World.NewGame();
+        World.Veteran();
         World.Pd.xp = 1100;
         string s = World.Do("click MainMenu OpenCareer", "click CareerPanel SkillTalent 1", "click CareerPanel SkillCurrentTalent", "show CareerPanel");
         Assert.Contains("currentLevel: 3", s);
@@ -45,7 +45,8 @@ public class MenuTests
         s = World.Do("click MainMenu OpenCareer", "click CareerPanel SkillTalent 1", "click CareerPanel SkillCurrentTalent", "show CareerPanel");
         Assert.Contains("openPointsTxt: Talent points: 0", s);
         Assert.Equal(2, World.Pd.talents[1]);
-        Assert.False(Get<CareerScreen>("CareerPanel").skillBtn.interactable);
+        Assert.Contains("! not interactable: skillBtn", World.Do("click CareerPanel SkillCurrentTalent"));
+        Assert.Equal(2, World.Pd.talents[1]);
         World.Do("click CareerPanel CloseCareer");
         Assert.False(Obj("notifyMenuBtn").activeSelf);
     }
@@ -53,13 +54,15 @@ public class MenuTests
     [Fact]
     public void TalentRowsOpenAfterTenTwentyAndThirtyPointsAndStopAtTheirLimit()
     {
-        World.NewGame();
+        World.Veteran();
         var pd = World.Pd;
         CareerScreen Open(int xp, int which)
         {
             pd.xp = xp;
-            World.Do("click MainMenu CloseCareer", "click MainMenu OpenCareer", "click CareerPanel SkillTalent " + which);
-            return Get<CareerScreen>("CareerPanel");
+            World.Do("click MainMenu OpenCareer", "click CareerPanel SkillTalent " + which);
+            var career = Get<CareerScreen>("CareerPanel");
+            World.Do("click CareerPanel CloseCareer");
+            return career;
         }
 
         Assert.Equal("1", Open(499, 0).currentLevel.text);
@@ -89,7 +92,7 @@ public class MenuTests
     [Fact]
     public void HqShowsTheServersNewsNewestFirstAndTheSaleInTheShop()
     {
-        World.NewGame(online: true);
+        World.Veteran(online: true);
         Assert.True(Obj("notifyHQ").activeSelf);
         string s = World.Do("click MainMenu ShowMenu", "click MainMenu ShowMenu", "click MainMenu OpenHQ", "show hqPanel");
         Assert.Equal(new[] { "Gold sale", "Zombie scenario", "Welcome, Commander" }, Texts(s, "titleTxt"));
@@ -112,7 +115,7 @@ public class MenuTests
     [Fact]
     public void ShopSellsCmdForGoldWhileTheGoldLasts()
     {
-        World.NewGame();
+        World.Veteran();
         World.Pd.gold = 15;
         string s = World.Do("click MainMenu OpenShop", "show Shop");
         Assert.Contains("Name: +3 CMD", s);
@@ -130,7 +133,7 @@ public class MenuTests
     [Fact]
     public void CashPriceGrowsWithTheTurnAndDoublesInExpertAndBoughtScenariosShowBought()
     {
-        World.NewGame();
+        World.Veteran();
         var pd = World.Pd;
         pd.cash = 1500;
         World.Do("click MainMenu OpenShop", "click ShopItem#0 BuyIt");
@@ -157,9 +160,10 @@ public class MenuTests
     [Fact]
     public void GoldPackGivesGoldOnlyWhenPaidAndTheReceiptFades()
     {
-        // the store keeps its listener in a static, as for a whole app run: let this start's Purchaser be it
-        typeof(Purchaser).GetField("m_StoreController", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).SetValue(null, null);
         World.NewGame();
+        // the store keeps its listener in a static, as for a whole app run: let the next start's Purchaser be it
+        typeof(Purchaser).GetField("m_StoreController", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).SetValue(null, null);
+        World.LeaveTutorial();
         World.Do("click MainMenu OpenShop", "click Shop BuyGold 80gold");
         Assert.Equal(0, World.Pd.gold);
         Assert.DoesNotContain("Receipt", World.Do("show"));
@@ -195,7 +199,7 @@ public class MenuTests
     [Fact]
     public void NewCampaignPaysCompensationAndStartsTheChosenScenario()
     {
-        World.NewGame();
+        World.Veteran();
         var pd = World.Pd;
         var mm = GlobalVars.mm;
         pd.overallIncome = 12000;
@@ -203,8 +207,7 @@ public class MenuTests
         Assert.Equal(new[] { "Expert", "Newbie", "Zombies", "Classic" }, mm.scenarioDD.options.Select(o => o.text));
         Assert.True(mm.compPanel.activeSelf);
         Assert.Equal("100", mm.compensationText.text);
-        mm.scenarioDD.value = 3;
-        World.Do("click MainMenu DropDownChanged 3", "click MainMenu ResetGame");
+        World.Do("pick scenarioDD 3", "click MainMenu ResetGame");
         Assert.Equal((100, 0, -1), (pd.gold, pd.currentScenario, pd.startCountryID));
         Assert.False(World.C(12).playerCountry);
 
@@ -216,7 +219,7 @@ public class MenuTests
     [Fact]
     public void CompensationFollowsIncomeStepsAndLockedScenarioOpensTheShop()
     {
-        World.NewGame();
+        World.Veteran();
         var pd = World.Pd;
         var mm = GlobalVars.mm;
         foreach (var (income, comp) in new[] { (1801, "50"), (9999, "50"), (10000, "100"), (100000, "150"), (1800, null) })
@@ -230,15 +233,13 @@ public class MenuTests
         var marks = new[] { 0, 1, 2, 3 }.Select(i => Get<DropDownDisable>("Scenario" + i)).ToArray();
         Assert.Same(marks[1].checkMarkSprites[1], marks[1].checkMark.sprite);   // Newbie locked
         Assert.Same(marks[0].checkMarkSprites[0], marks[0].checkMark.sprite);
-        mm.scenarioDD.value = 1;
-        World.Do("click MainMenu DropDownChanged 1");
+        World.Do("pick scenarioDD 1");
         Assert.Equal(0, mm.scenarioDD.value);
         Assert.NotNull(GlobalVars.currentShop);
 
         World.Do("click Shop KillShop");
         pd.scenarioUnlocked.Add(1);
-        mm.scenarioDD.value = 1;
-        World.Do("click MainMenu DropDownChanged 1", "click MainMenu ResetGame");
+        World.Do("pick scenarioDD 1", "click MainMenu ResetGame");
         Assert.Null(GlobalVars.currentShop);
         Assert.Equal((0, 1), (pd.gold, pd.currentScenario));    // no compensation from an earlier opening
     }
@@ -255,7 +256,8 @@ public class MenuTests
         Assert.NotEqual("", pd.campaignID);
         pd.talents[10] = 1;                                 // +30% gold
         pd.playerName = "Ghost";                            // a name the server no longer holds
-        string s = World.Do("click Player GameWon", "wait 0.5", "show wonPanel");
+        GlobalVars.pl.GameWon();                            // no button: the 43rd conquest calls it
+        string s = World.Do("wait 0.5", "show wonPanel");
         Assert.Contains("goldReward: 325", s);
         Assert.Contains("wonScore: Your rank: 1", s);
         Assert.Contains("wonCountryTxt: -Egypt-", s);
@@ -318,8 +320,7 @@ public class MenuTests
         World.Do("click HighscoreCountry#" + buttons.IndexOf("Algeria") + " Selected", "wait 0.1");
         Assert.Equal("No scores yet.", hs.nameTxt.text);
         World.Do("click HighscoreCountry#0 Selected");
-        hs.scenSelect.value = 3;                           // Classic
-        World.Do("click HighscorePanel ChangeScenario", "wait 0.1");
+        World.Do("pick scenSelect 3", "wait 0.1");         // Classic
         Assert.Equal("No scores yet.", hs.nameTxt.text);
     }
 
@@ -365,15 +366,17 @@ public class MenuTests
     {
         World.NewGame();
         World.Pd.cmdPoints = 2;
-        World.Do("click MainMenu OpenSettings", "click MainMenu OnNotificationChange 5", "click MainMenu CloseSettings");
+        World.Do("click MainMenu OpenSettings", "slide notSlider 5", "click MainMenu CloseSettings");
         Assert.Equal("5", GlobalVars.mm.notNumber.text);
         var notice = NotificationService.Pending.Single(n => n.id == 1);
         Assert.InRange((notice.fireTime - DateTime.Now).TotalSeconds, 2395, 3600);   // two turns of 20 min and the current one
         Assert.Contains("5", notice.text);
 
-        World.Do("click MainMenu OpenSettings", "click MainMenu OnNotificationChange 3", "click MainMenu CloseSettings");
+        World.Do("click MainMenu OpenSettings", "slide notSlider 3", "click MainMenu CloseSettings");
         Assert.InRange((NotificationService.Pending.Single(n => n.id == 1).fireTime - DateTime.Now).TotalSeconds, 0, 1200);
-        World.Do("click MainMenu OpenSettings", "click MainMenu OnNotificationChange 0", "click MainMenu CloseSettings");
+        World.Start(World.DataDir);
+        Assert.Equal("3", GlobalVars.mm.notNumber.text);   // the slider set from the setting shows it
+        World.Do("click MainMenu OpenSettings", "slide notSlider 0", "click MainMenu CloseSettings");
         Assert.DoesNotContain(NotificationService.Pending, n => n.id == 1);
         Assert.Equal(0, PlayerPrefs.GetInt("notification"));
     }

@@ -38,6 +38,21 @@ public static class World
         Do("click Country" + country + " Clicked", "click Confirm AnswerQuest true");
     }
 
+    // The tutorial over, as the game leaves it, and a new start on the save: the menu's buttons are open.
+    public static void LeaveTutorial(bool online = false)
+    {
+        PlayerPrefs.SetInt("tutorial", 0);
+        Dm.SaveData();
+        Start(DataDir, online);
+    }
+
+    // A new game past the tutorial.
+    public static void Veteran(bool online = false)
+    {
+        NewGame(12, online);
+        LeaveTutorial(online);
+    }
+
     public static DataManager Dm => GlobalVars.dm;
     public static Player_Data_v2 Pd => GlobalVars.dm.data.playerD;
     public static Country_Data C(int id) => GlobalVars.dm.data.countryD[id];

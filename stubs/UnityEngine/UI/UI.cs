@@ -2,6 +2,19 @@
 using System.Collections.Generic;
 using UnityEngine.EventSystems;
 
+namespace UnityEngine.Events
+{
+    // Unity's UnityEvent<T0>: the listeners run in the order they were added.
+    public class UnityEvent<T0>
+    {
+        private readonly List<System.Action<T0>> listeners = new List<System.Action<T0>>();
+
+        public void AddListener(System.Action<T0> call) => listeners.Add(call);
+
+        public void Invoke(T0 arg) { foreach (var call in listeners.ToArray()) call(arg); }
+    }
+}
+
 namespace UnityEngine.UI
 {
     [RequireComponent(typeof(CanvasRenderer))]
@@ -52,10 +65,22 @@ namespace UnityEngine.UI
 
     public class Button : Selectable { }
 
+    // As Unity: a new value, set by the control or by code, runs onValueChanged.
     public class Slider : Selectable
     {
         [SerializeField] private float m_Value;
-        public virtual float value { get => m_Value; set => m_Value = value; }
+        public Events.UnityEvent<float> onValueChanged = new Events.UnityEvent<float>();
+
+        public virtual float value
+        {
+            get => m_Value;
+            set
+            {
+                if (m_Value == value) return;
+                m_Value = value;
+                onValueChanged.Invoke(value);
+            }
+        }
     }
 
     public class InputField : Selectable
@@ -73,12 +98,18 @@ namespace UnityEngine.UI
 
         public List<OptionData> options = new List<OptionData>();
         [SerializeField] private int m_Value;
+        public Events.UnityEvent<int> onValueChanged = new Events.UnityEvent<int>();
 
-        // As Unity: ignored while there are no options, else kept inside the option list.
+        // As Unity: ignored while there are no options, else kept inside the option list; a new value runs onValueChanged.
         public int value
         {
             get => m_Value;
-            set { if (options.Count > 0) m_Value = Mathf.Clamp(value, 0, options.Count - 1); }
+            set
+            {
+                if (options.Count == 0 || value == m_Value) return;
+                m_Value = Mathf.Clamp(value, 0, options.Count - 1);
+                onValueChanged.Invoke(m_Value);
+            }
         }
 
         public void ClearOptions()
