@@ -188,6 +188,7 @@ public class CardManager : MonoBehaviour {
 			dm.data.cardD.currentHand[savedPosition] = dm.data.cardD.deck[dm.data.cardD.deckPosition];
 			CreateNextCard();
 		} else if(dm.data.cardD.deckPosition == 0) {
+			DestroyImmediate(hand[3]);
 			CreateHand();
 		}
 	}

@@ -493,10 +493,6 @@ public class DataManager : MonoBehaviour
         for (int i = 0; i < countries.Length; i++)
         {
             data.countryD[i] = new Country_Data();
-            if (countries[i].hasPerk(6))
-            {
-                data.countryD[i].cardResource = Mathf.RoundToInt(data.countryD[i].cardResource * 1.5f);
-            }
             data.countryD[i].cardType = UnityEngine.Random.Range(0, 3);
 
             float rndJitter;
@@ -639,10 +635,6 @@ public class DataManager : MonoBehaviour
                 {
                     data.countryD[i].army1 = UnityEngine.Random.Range(600, 1500);
                 }
-            }
-            if (countries[i].hasPerk(6))
-            {
-                data.countryD[i].cardResource = Mathf.RoundToInt(data.countryD[i].cardResource * 1.5f);
             }
 
             float rndJitter;
@@ -856,6 +848,10 @@ public class DataManager : MonoBehaviour
             {
                 myC.data.cardResource = (95 + (95 - twin[typeCount]));
                 twin[typeCount] = 0;
+            }
+            if (myC.hasPerk(6))
+            {
+                myC.data.cardResource = Mathf.RoundToInt(myC.data.cardResource * 1.5f);
             }
             myC.data.cardType = typeCount;
             typeCount++;

@@ -497,6 +497,10 @@ public class Player : MonoBehaviour
             {
                 this.StartCoroutine(GlobalVars.com.SendCampaignEnd(new CommunicationManager.CommunicationResult(this.SetRankText)));
             }
+            else
+            {
+                this.SetRankText(null);
+            }
         }
         catch
         {

@@ -49,6 +49,13 @@ public class CardTests
         World.Do("wait 3");
         Assert.Equal(new[] { 0, 1, 1 }, World.Dm.data.cardD.currentHand);
         Assert.Equal("Diversity,Mobilization,Mobilization,Diversity", Names(World.Do("show handPanel"), "/Name: "));
+
+        World.Dm.data.cardD.currentHand = new[] { -1, -1, 2 };   // the deck's last card: playing it starts a new cycle
+        World.Dm.data.cardD.deckPosition = 11;
+        World.Dm.SaveData();
+        World.Start(World.DataDir);
+        Play("Card2", "wait 3");
+        Assert.Equal("Diversity,Mobilization,Recon,Mobilization", Names(World.Do("show handPanel"), "/Name: "));
     }
 
     [Fact]

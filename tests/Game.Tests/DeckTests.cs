@@ -26,7 +26,8 @@ public class DeckTests
         Assert.Contains("collectionCount: 5/40", room);
         Assert.Contains("startBtn: Start the campaign", room);
 
-        Assert.Equal("1,2,3,4,5,6,7,8,9,10", Names(World.Do("click CollectionManager ClearDeck", "show deck"), "/Number: "));
+        // cleared, and a tap on a slot with no card chosen leaves it empty
+        Assert.Equal("1,2,3,4,5,6,7,8,9,10", Names(World.Do("click CollectionManager ClearDeck", "click deck/Slot Click", "show deck"), "/Number: "));
         var start = GameObject.Find("startBtn").GetComponent<Button>();
         Assert.False(start.interactable);
         string add = World.Do("click Holder/Card5 OpenDetails", "click deck/Slot Click", "click deck/Slot Click", "click deck/Slot Click", "show CollectionManager");

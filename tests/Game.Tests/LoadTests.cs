@@ -65,11 +65,11 @@ public class LoadTests
         Assert.Contains("Country12/Army12/ArmyText: 130", screen);
         Assert.Contains("QuestManager/panel/bubble: " + Loca.GetString("tutorial.second"), screen);
         Assert.Equal(0, World.C(12).cardResource);
-        // the other 42 countries: 14 of each resource type, in pairs that add up to 190
-        var others = World.Dm.data.countryD.Where(c => !c.playerCountry).ToList();
+        // the other 42 countries: 14 of each resource type, in pairs that add up to 190; perk 6 (Resourceful) adds half
+        var others = World.Dm.countries.Where(c => !c.data.playerCountry).ToList();
         for (int type = 0; type < 3; type++)
         {
-            var res = others.Where(c => c.cardType == type).Select(c => c.cardResource).ToList();
+            var res = others.Where(c => c.data.cardType == type).Select(c => c.hasPerk(6) ? (int)Math.Round(c.data.cardResource / 1.5) : c.data.cardResource).ToList();
             Assert.Equal(14, res.Count);
             Assert.All(res, r => Assert.InRange(r, 80, 110));
             Assert.Equal(7 * 190, res.Sum());

@@ -90,7 +90,7 @@ public class MapTests
         Assert.Contains("Country1/cmdCostTxt: 10 CMD", s);      // far enemy
         Assert.Equal(Color.red, GlobalVars.dm.countries[1].cmdCostTxt.color);
         Assert.False(GlobalVars.ma.confirmBtn.interactable);
-        Do("click Player CancelMove");
+        Assert.Contains("Army12/ArmyText: 130", Do("click Player CancelMove", "show Army12"));
         Assert.Equal(130, C(12).army1);
         Assert.Equal(0, C(12).army2);
         Assert.False(GlobalVars.ma.selected);

@@ -250,6 +250,11 @@ public class MenuTests
     [Fact]
     public void WonCampaignRanksPaysGoldAndAsksForANameTheServerAccepts()
     {
+        World.NewGame();                                    // offline: no campaign id, nothing posted
+        GlobalVars.pl.GameWon();
+        Assert.Contains("wonScore: No ranking available.", World.Do("wait 0.5", "show wonPanel"));
+        Assert.False(GlobalVars.pl.scoreLoadingSpinner.activeSelf);
+
         World.Start();
         ServerTests.OwnServer();
         World.Do("click Country12 Clicked", "click Confirm AnswerQuest true", "wait 0.5");
@@ -323,6 +328,9 @@ public class MenuTests
         hs.scenSelect.value = 3;                           // Classic
         World.Do("click HighscorePanel ChangeScenario", "wait 0.1");
         Assert.Equal("No scores yet.", hs.nameTxt.text);
+
+        World.Do("click blockClicks Close", "click HighscorePanel SetActive true", "wait 0.1");   // closed, then opened again
+        Assert.StartsWith("<sprite name=\":first:\">1.<pos=60>far\n", hs.nameTxt.text);
     }
 
     // ---- 17 Settings ----
@@ -437,6 +445,7 @@ public class MenuTests
 
         s = World.Do("click Player LoadGlobe", "wait 0.1", "click Globe LoadXMainscene", "wait 3", "show");
         Assert.Equal((12, 777L), (World.Pd.startCountryID, World.Pd.cash));
+        Assert.Single(Engine.Roots, r => r.name == "Music(Clone)");   // the old music went with Data
         Assert.Contains("Country12/Army12/ArmyText: 130", s);
         Assert.Contains("nextTurnTxt: ", s);
     }

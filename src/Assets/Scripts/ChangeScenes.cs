@@ -16,6 +16,7 @@ public class ChangeScenes : MonoBehaviour {
 		GlobalVars.dm.SaveData ();
 		DestroyImmediate (GameObject.Find ("Data"));
 		DestroyImmediate (GlobalVars.fl);
+		DestroyImmediate (GlobalVars.pm.gameObject);
 		SceneManager.LoadScene ("main");
 	}
 }

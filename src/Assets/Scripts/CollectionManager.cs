@@ -40,7 +40,7 @@ public class CollectionManager : MonoBehaviour
 
     private List<GameObject> createdDeck;
     private List<GameObject> createdCollection;
-    private int savedCardID;
+    private int savedCardID = -1;
     private int savedSlot = -1;
     private DataManager dm;
     private bool gameInProgress;

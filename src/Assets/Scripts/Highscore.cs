@@ -208,7 +208,7 @@ public class Highscore : MonoBehaviour
         GlobalVars.mm.blockClicks.SetActive(false);
         GlobalVars.eh.popupOpen = false;
         GlobalVars.mm.blockClicks.GetComponent<CloseClick>().ClearCallbacks();
-        Destroy(gameObject);
+        gameObject.SetActive(false);
     }
 
     public static int CompareCountry(GameObject o1, GameObject o2)

@@ -91,6 +91,7 @@ public class MoveArmy : MonoBehaviour {
 	public void CancelMove(){
 		dm.countries[countryID].data.army1 += dm.countries[countryID].data.army2;
 		dm.countries[countryID].data.army2 = 0;
+		dm.countries[countryID].RefreshDisplay();
 		foreach (Country c in dm.countries) {
 			c.HideCMDPoints();
 		}
