@@ -179,17 +179,22 @@ public class MenuTests
     {
         World.NewGame();
         var pd = World.Pd;
-        pd.shopOfferTimestamp = DateTime.Now.AddHours(2).Ticks;
-        Assert.Contains("offerTimeLeft: 1h 59m", World.Do("wait 1.1", "show offerBtn"));
+        string[] tutorialEnd = { "click QuestManager OpenInfos 0", "click QuestManager RewardQuest" };
+        pd.currentQuests[0] = 8;                            // the tutorial's last quest: its end starts the offer
+        World.Do(tutorialEnd);
+        Assert.Contains("offerTimeLeft: 1d 23h", World.Do("wait 1.1", "show offerBtn"));
         string s = World.Do("click MainMenu OpenOffer", "wait 1.1", "show Shop");
-        Assert.Contains("timeLeft: Offer ends in 1h 59m", s);
+        Assert.Contains("timeLeft: Offer ends in 1d 23h", s);
         Assert.False(GlobalVars.currentShop.shopPanel.activeSelf);
 
         Paid("click Shop AcceptOffer", "wait 1.1");
-        Assert.Equal((500, 10, 2L), (pd.gold, pd.dailyGoldBonus, pd.shopOfferTimestamp));
+        Assert.Equal((1000, 10, 2L), (pd.gold, pd.dailyGoldBonus, pd.shopOfferTimestamp));   // 500 the quest's, 500 the pack's
         Assert.Contains(pd.events, e => e.type == "goldbonus");
         Assert.Null(GlobalVars.currentShop);
         Assert.False(Obj("offerBtn").activeSelf);
+        pd.currentQuests[0] = 8;                            // the chain's end again (a new campaign while the tutorial runs)
+        World.Do(tutorialEnd);
+        Assert.Equal(2L, pd.shopOfferTimestamp);            // taken: not started again
     }
 
     // ---- 14 New campaign ----

@@ -202,13 +202,17 @@ public class Tutorial : MonoBehaviour
         onNext += LastOrdersRead;
     }
 
-    // the quest chain is done: every button opens
+    // the quest chain is done: every button opens; the timed offer starts, once per player (0 never started, 2 taken)
     public void EighthStep()
     {
         Step(8);
         PlayerPrefs.SetInt("tutbtns", 2);
         ReadFlags();
         showHand = true;
+        if (dm.data.playerD.shopOfferTimestamp == 0)
+        {
+            dm.data.playerD.shopOfferTimestamp = System.DateTime.Now.AddHours(48).Ticks; // chosen: the offer lasts two days
+        }
         Show(Loca.GetString("tutorial.eighth"));
         ShowArrow(-1);
     }
