@@ -181,17 +181,22 @@ public class MenuTests
     {
         World.NewGame();
         var pd = World.Pd;
-        pd.shopOfferTimestamp = DateTime.Now.AddHours(2).Ticks;
-        Assert.Contains("offerTimeLeft: 1h 59m", World.Do("wait 1.1", "show offerBtn"));
+        string[] tutorialEnd = { "click QuestManager OpenInfos 0", "click QuestManager RewardQuest" };
+        pd.currentQuests[0] = 8;                            // the tutorial's last quest: its end starts the offer
+        World.Do(tutorialEnd);
+        Assert.Contains("offerTimeLeft: 1d 23h", World.Do("wait 1.1", "show offerBtn"));
         string s = World.Do("click MainMenu OpenOffer", "wait 1.1", "show Shop");
-        Assert.Contains("timeLeft: Offer ends in 1h 59m", s);
+        Assert.Contains("timeLeft: Offer ends in 1d 23h", s);
         Assert.False(GlobalVars.currentShop.shopPanel.activeSelf);
 
         Paid("click Shop AcceptOffer", "wait 1.1");
-        Assert.Equal((500, 10, 2L), (pd.gold, pd.dailyGoldBonus, pd.shopOfferTimestamp));
+        Assert.Equal((1000, 10, 2L), (pd.gold, pd.dailyGoldBonus, pd.shopOfferTimestamp));   // 500 the quest's, 500 the pack's
         Assert.Contains(pd.events, e => e.type == "goldbonus");
         Assert.Null(GlobalVars.currentShop);
         Assert.False(Obj("offerBtn").activeSelf);
+        pd.currentQuests[0] = 8;                            // the chain's end again (a new campaign while the tutorial runs)
+        World.Do(tutorialEnd);
+        Assert.Equal(2L, pd.shopOfferTimestamp);            // taken: not started again
     }
 
     // ---- 14 New campaign ----
@@ -249,6 +254,11 @@ public class MenuTests
     [Fact]
     public void WonCampaignRanksPaysGoldAndAsksForANameTheServerAccepts()
     {
+        World.NewGame();                                    // offline: no campaign id, nothing posted
+        GlobalVars.pl.GameWon();
+        Assert.Contains("wonScore: No ranking available.", World.Do("wait 0.5", "show wonPanel"));
+        Assert.False(GlobalVars.pl.scoreLoadingSpinner.activeSelf);
+
         World.Start();
         World.OwnServer();
         World.Do("click Country12 Clicked", "click Confirm AnswerQuest true", "wait 0.5");
@@ -322,6 +332,9 @@ public class MenuTests
         World.Do("click HighscoreCountry#0 Selected");
         World.Do("pick scenSelect 3", "wait 0.1");         // Classic
         Assert.Equal("No scores yet.", hs.nameTxt.text);
+
+        World.Do("click blockClicks Close", "click HighscorePanel SetActive true", "wait 0.1");   // closed, then opened again
+        Assert.StartsWith("<sprite name=\":first:\">1.<pos=60>far\n", hs.nameTxt.text);
     }
 
     // ---- 17 Settings ----
@@ -438,6 +451,7 @@ public class MenuTests
 
         s = World.Do("click Player LoadGlobe", "wait 0.1", "click Globe LoadXMainscene", "wait 3", "show");
         Assert.Equal((12, 777L), (World.Pd.startCountryID, World.Pd.cash));
+        Assert.Single(Engine.Roots, r => r.name == "Music(Clone)");   // the old music went with Data
         Assert.Contains("Country12/Army12/ArmyText: 130", s);
         Assert.Contains("nextTurnTxt: ", s);
     }
