@@ -3,22 +3,22 @@ using System.Collections.Generic;
 
 public static class Content
 {
-    // Countries: name | continent (0 Oceania 4, 1 Latin America 6, 2 Africa 9, 3 Europe 12, 4 North America 2,
+    // Countries: continent (0 Oceania 4, 1 Latin America 6, 2 Africa 9, 3 Europe 12, 4 North America 2,
     // 5 Asia 10: the sizes MoveArmy.CheckContinents counts) | longitude | latitude | xp reward | perks.
-    // The id is the line's index, the name key "country.<id>".
+    // The id is the index, the name key "country.<id>" (keys_en).
     public static readonly string[] Countries =
     {
-        "Australia|0|134|-25|260|4,2", "New Zealand|0|172|-41|160|16", "Indonesia|0|118|-2|220|10,6", "Papua New Guinea|0|145|-6|120|1",
-        "Mexico|1|-102|23|200|11", "Colombia|1|-74|4|150|6", "Brazil|1|-51|-10|280|4,16", "Peru|1|-75|-10|140|1",
-        "Argentina|1|-64|-34|200|2", "Chile|1|-71|-30|130|8",
-        "Morocco|2|-6|32|130|0", "Algeria|2|3|28|160|10", "Egypt|2|30|27|210|18", "Nigeria|2|8|9|190|6,11", "Ethiopia|2|39|8|150|1",
-        "Congo|2|22|-3|160|10,8", "Kenya|2|38|0|140|16", "Angola|2|18|-12|140|6", "South Africa|2|24|-29|220|4",
-        "United Kingdom|3|-2|54|260|3,18", "France|3|2|46|260|2", "Spain|3|-4|40|210|16", "Germany|3|10|51|280|4,3", "Italy|3|12|43|230|0",
-        "Poland|3|19|52|180|2", "Sweden|3|15|62|180|8", "Norway|3|9|61|160|6", "Ukraine|3|31|49|190|11", "Romania|3|25|46|150|10",
-        "Greece|3|22|39|150|0", "Turkey|3|35|39|220|7",
-        "United States|4|-98|39|400|3,4,18", "Canada|4|-106|58|260|1,8",
-        "Russia|5|90|60|380|1,11,7", "Kazakhstan|5|67|48|170|6", "China|5|104|35|380|2,4", "Mongolia|5|103|46|130|1", "India|5|78|22|320|16,10",
-        "Pakistan|5|69|30|200|11", "Iran|5|53|32|220|7", "Saudi Arabia|5|45|24|230|4,18", "Japan|5|138|36|280|3,8", "South Korea|5|128|36|220|2",
+        "0|134|-25|260|4,2", "0|172|-41|160|16", "0|118|-2|220|10,6", "0|145|-6|120|1",
+        "1|-102|23|200|11", "1|-74|4|150|6", "1|-51|-10|280|4,16", "1|-75|-10|140|1",
+        "1|-64|-34|200|2", "1|-71|-30|130|8",
+        "2|-6|32|130|0", "2|3|28|160|10", "2|30|27|210|18", "2|8|9|190|6,11", "2|39|8|150|1",
+        "2|22|-3|160|10,8", "2|38|0|140|16", "2|18|-12|140|6", "2|24|-29|220|4",
+        "3|-2|54|260|3,18", "3|2|46|260|2", "3|-4|40|210|16", "3|10|51|280|4,3", "3|12|43|230|0",
+        "3|19|52|180|2", "3|15|62|180|8", "3|9|61|160|6", "3|31|49|190|11", "3|25|46|150|10",
+        "3|22|39|150|0", "3|35|39|220|7",
+        "4|-98|39|400|3,4,18", "4|-106|58|260|1,8",
+        "5|90|60|380|1,11,7", "5|67|48|170|6", "5|104|35|380|2,4", "5|103|46|130|1", "5|78|22|320|16,10",
+        "5|69|30|200|11", "5|53|32|220|7", "5|45|24|230|4,18", "5|138|36|280|3,8", "5|128|36|220|2",
     };
 
     // Position on the map (CanvasWorld's local space, inside its rect of ±500 × ±340).
@@ -40,15 +40,16 @@ public static class Content
         "1|30|0|1|0", "0|150|2|1|0", "1|30|0|1|0", "2|50|1|1|0",
     };
 
-    // Quests (QuestManager.questConfig, index == id): reward type | amount | goal | next quest | random.
+    // Quests (QuestManager.questConfig, index == id): reward type (0 gold, 1 cash, 2 CMD, 3 spies, 4 the treasure hunt,
+    // 5 boosters, 6 red, 7 green, 8 blue card resources, 9 all three) | amount | goal | next quest | random.
     // Tutorial chain 4 → 5 → 6 → 13 → 14 → 7 → 8 → end (6 → 7 outside the tutorial), then 15 → 16 → 17;
     // 0–3 are the random quests, 9–12 the treasure's ad quests.
     public static readonly int[][] Quests =
     {
         new[] {1, 1000, 3, 0, 1}, new[] {5, 1, 3, 0, 1}, new[] {2, 3, 3, 0, 1}, new[] {0, 10, 2, 0, 1},
         new[] {0, 20, 1, 5, 0}, new[] {1, 200, 1, 6, 0}, new[] {2, 5, 1, 13, 0}, new[] {1, 300, 1, 8, 0},
-        new[] {0, 500, 1, -1, 0}, new[] {1, 1000, 1, 0, 0}, new[] {2, 5, 1, 0, 0}, new[] {5, 1, 1, 0, 0},
-        new[] {0, 20, 1, 0, 0}, new[] {2, 2, 1, 14, 0}, new[] {5, 1, 1, 7, 0}, new[] {0, 25, 5, 0, 0},
+        new[] {0, 500, 1, -1, 0}, new[] {6, 100, 1, 0, 0}, new[] {7, 100, 1, 0, 0}, new[] {8, 100, 1, 0, 0},
+        new[] {0, 20, 1, 0, 0}, new[] {2, 2, 1, 14, 0}, new[] {4, 1, 1, 7, 0}, new[] {0, 25, 5, 0, 0},
         new[] {9, 50, 5, 0, 0}, new[] {5, 2, 3, 0, 0},
     };
 

@@ -56,16 +56,16 @@ public static class Scenes
         {
             string[] s = Content.Countries[i].Split('|');
             var g = Child(world, "Country" + i, typeof(Image), typeof(Country));
-            g.transform.localPosition = new Vector3(Content.MapX(float.Parse(s[2])), Content.MapY(float.Parse(s[3])), 0f);
+            g.transform.localPosition = new Vector3(Content.MapX(float.Parse(s[1])), Content.MapY(float.Parse(s[2])), 0f);
             var army = Child(g, "Army" + i, typeof(Image), typeof(SelectArmy));
             Child(army, "ArmyText", typeof(Text));
             Label(g, "Name", "country." + i);
             var c = countries[i] = g.GetComponent<Country>();
             c.countryID = i;
             c.countryName = "country." + i;
-            c.continent = int.Parse(s[1]);
-            c.xpReward = int.Parse(s[4]);
-            c.perks = s[5].Split(',').Select(int.Parse).ToArray();
+            c.continent = int.Parse(s[0]);
+            c.xpReward = int.Parse(s[3]);
+            c.perks = s[4].Split(',').Select(int.Parse).ToArray();
             c.buttons = new[] { army, Child(g, "Target" + i) };
             c.dribblePrefab = dribble;
         }
