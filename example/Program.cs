@@ -88,28 +88,31 @@ public static class Program
         return found.g ?? throw new Exception("no active object " + name + (hash > 0 ? "#" + n : ""));
     }
 
-    // What a tap on the control wired to METHOD does (Wiring): all its listeners in order, nothing when it is not interactable.
-    // SetActive reaches inactive objects too (a button showing a panel).
+    // What a tap on a control wired to METHOD does (Wiring): all its listeners in order; a control that is hidden or not
+    // interactable does nothing. SetActive reaches inactive objects too (a button showing a panel).
     static void Click(string name, string method, string[] args)
     {
         var g = Find(name, method.EndsWith("SetActive"));
-        var wire = Wiring.Find(g, method, args) ?? throw new Exception("not wired: " + string.Join(" ", new[] { name, method }.Concat(args)));
-        Usable(wire.control);
-        Wiring.Run(wire);
+        var wires = Wiring.Find(g, method, args).ToList();
+        if (wires.Count == 0) throw new Exception("not wired: " + string.Join(" ", new[] { name, method }.Concat(args)));
+        Wiring.Run(wires.FirstOrDefault(w => Refusal(w.control) == null) ?? throw new Exception(Refusal(wires[0].control)));
     }
 
     // A slider moved or a dropdown item picked: its onValueChanged runs what the scene wires to it.
     static void Move<T>(string name, Action<T> set) where T : Selectable
     {
         var c = Find(name, false).GetComponent<T>();
-        Usable(c.gameObject);
+        if (Refusal(c.gameObject) is string refused) throw new Exception(refused);
         set(c);
         Engine.Frame();
     }
 
-    static void Usable(GameObject control)
+    // Why a control can't be tapped: hidden or not interactable (null: it can).
+    static string Refusal(GameObject control)
     {
-        if (control != null && control.GetComponent<Selectable>() is Selectable s && !s.interactable) throw new Exception("not interactable: " + control.name);
+        if (control == null) return null;
+        if (!control.activeInHierarchy) return "not shown: " + control.name;
+        return control.GetComponent<Selectable>() is Selectable s && !s.interactable ? "not interactable: " + control.name : null;
     }
 
     // A press and a release at a screen point; the press reaches the map's pointer-down handlers (its EventTrigger in Unity).

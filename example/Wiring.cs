@@ -4,7 +4,7 @@
 // The control: an object's name; Component.field (#i an array's element, #* each one, * in its listeners the index);
 // [Component] each object that holds it, "." in its listeners, # the number its name ends with. No control: the
 // listener's own object is tapped. A listener: Object [Component.]Method [argument]; a slider's or dropdown's
-// listener without one takes the new value.
+// listener without one takes the new value. Where two controls run the same listener, a tap reaches the one shown.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -36,7 +36,8 @@ public static class Wiring
         "Player.wonPanel = Player ClaimReward", "Player.confirmName = Player ConfirmNameEnter",
         // the menu, settings, new campaign, HQ, highscores
         "OpenHQ = MainMenu OpenHQ", "OpenShop = MainMenu OpenShop", "OpenCareer = MainMenu OpenCareer", "NewCampaign = MainMenu NewCampaign",
-        "MainMenu.warRoomBtn = MainMenu CardCollection", "OpenSettings = MainMenu OpenSettings", "MainMenu.menuPanel = MainMenu HideMenu",
+        "MainMenu.warRoomBtn = MainMenu CardCollection", "OpenSettings = MainMenu OpenSettings",
+        "MainMenu.settingsButton = MainMenu OpenSettings", "MainMenu.menuPanel = MainMenu HideMenu",
         "Highscores = HighscorePanel GameObject.SetActive true",
         "MainMenu.soundToggle#0 = MainMenu SoundOff", "MainMenu.soundToggle#1 = MainMenu SoundOn",
         "MainMenu.batteryToggle#0 = MainMenu BatteryOff", "MainMenu.batteryToggle#1 = MainMenu BatteryOn",
@@ -70,18 +71,10 @@ public static class Wiring
         public string[] listeners;
     }
 
-    /// <summary>The wire that runs METHOD with these arguments on the object; null when no control is wired to it.</summary>
-    public static Wire Find(GameObject target, string method, string[] args)
-    {
-        foreach (var wire in Wires())
-            foreach (string l in wire.listeners)
-            {
-                string[] w = l.Split(' ');
-                if (Resolve(w[0], wire.control) == target && (w[1] == method || w[1].EndsWith("." + method) && !method.Contains('.'))
-                    && w.Skip(2).SequenceEqual(args)) return wire;
-            }
-        return null;
-    }
+    /// <summary>The controls wired to run METHOD with these arguments on the object.</summary>
+    public static IEnumerable<Wire> Find(GameObject target, string method, string[] args) =>
+        Wires().Where(wire => wire.listeners.Select(l => l.Split(' ')).Any(w => Resolve(w[0], wire.control) == target
+            && (w[1] == method || w[1].EndsWith("." + method) && !method.Contains('.')) && w.Skip(2).SequenceEqual(args)));
 
     /// <summary>Hands the value of each slider and dropdown that the scene wires on to its listeners.</summary>
     public static void Attach()

@@ -23,6 +23,7 @@ public class CardTests
         World.Pd.currentQuests = new[] { -1, -1, -1 };
         World.Pd.currentQuests[slot] = id;
         World.Pd.rewardAvailable[slot] = done;
+        GlobalVars.qm.RefreshButtons();
         return new[] { "click QuestManager OpenInfos 0", "click QuestManager RewardQuest" };
     }
 
@@ -185,20 +186,20 @@ public class CardTests
     public void EveryKindOfQuestRewardReachesThePlayer()
     {
         Veteran();
-        var q = GlobalVars.qm.questConfig[0];
         var pd = World.Pd;
         Func<long[]> counts = () => new long[] { pd.gold, pd.cash, pd.cmdPoints, World.Dm.data.cardD.boosters }.Concat(pd.cardResources.Select(r => (long)r)).ToArray();
-        // what each kind adds to: gold, cash, CMD, boosters, red, green, blue (3: the spies, 4: the treasure hunt)
+        // a quest of each reward kind, and what the kind adds to: gold, cash, CMD, boosters, red, green, blue (3: the spies, 4: the treasure hunt)
+        int[] quests = { 3, 0, 2, 8, 14, 1, 9, 10, 11, 16 };
         string[] adds = { "0", "1", "2", "", "", "3", "4", "5", "6", "456" };
         for (int kind = 0; kind < 10; kind++)
         {
-            q.rewardType = kind;
-            q.rewardAmount = 7;
+            var q = GlobalVars.qm.questConfig[quests[kind]];
             pd.spyAvailable = new[] { false, false, false };
             GlobalVars.treasure.treasureActive = false;
             long[] before = counts();
-            World.Do(Quest(0, slot: 2));   // the only quest shows on the first button
-            Assert.Equal(Enumerable.Range(0, 7).Select(i => adds[kind].Contains(i.ToString()) ? 7L : 0L), counts().Zip(before, (a, b) => a - b));
+            World.Do(Quest(q.id, slot: 2));   // the only quest shows on the first button
+            Assert.Equal(kind, q.rewardType);
+            Assert.Equal(Enumerable.Range(0, 7).Select(i => adds[kind].Contains(i.ToString()) ? (long)q.rewardAmount : 0L), counts().Zip(before, (a, b) => a - b));
             Assert.Equal(kind == 3, pd.spyAvailable.All(s => s));
             Assert.Equal(kind == 4, GlobalVars.treasure.treasureActive);
             Assert.Equal(-1, pd.currentQuests[2]);
@@ -219,7 +220,8 @@ public class CardTests
         Assert.Equal(15, World.Pd.currentQuests[0]);
         Assert.InRange(GlobalVars.eh.GetSecondsOfEventType("quest"), 10790, 10800);
         World.Do("click QuestManager OpenInfos 0");
-        Assert.False(GlobalVars.qm.claimBtn.activeSelf);   // not done yet: nothing to claim
+        Assert.Contains("! not shown: claimBtn", World.Do("click QuestManager RewardQuest"));   // not done yet: nothing to claim
+        Assert.Equal(15, World.Pd.currentQuests[0]);
         World.Pd.rewardAvailable[0] = true;
         World.Do("click QuestManager OpenInfos 0", "click QuestManager RewardQuest");
         Assert.Equal(16, World.Pd.currentQuests[0]);
@@ -325,7 +327,7 @@ public class CardTests
         Play("Card2", "wait 3");
         Assert.Contains("enter the War Room", Claim());
         Assert.True(GlobalVars.mm.menuBtns.activeSelf);
-        World.Do("click QuestManager Next", "click MainMenu CardCollection", "wait 1", "click CollectionManager BackToGame", "wait 3");
+        World.Do("click QuestManager Next", "click MainMenu ShowMenu", "click MainMenu CardCollection", "wait 1", "click CollectionManager BackToGame", "wait 3");
         Assert.Contains("A treasure is hidden on the map", Claim());
         Assert.True(GlobalVars.treasure.treasureActive);
         World.Pd.rewardAvailable[0] = true;

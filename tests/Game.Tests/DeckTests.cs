@@ -12,7 +12,7 @@ public class DeckTests
         cards?.Invoke(World.Dm.data.cardD);
         World.LeaveTutorial();
         PlayerPrefs.SetInt("tutorial", tutorial);
-        World.Do("click MainMenu NewCampaign", "click MainMenu ResetGame", "click Country20 Clicked", "click Confirm AnswerQuest true", "wait 1");
+        World.Do("click MainMenu ShowMenu", "click MainMenu NewCampaign", "click MainMenu ResetGame", "click Country20 Clicked", "click Confirm AnswerQuest true", "wait 1");
     }
 
     static Card_Data Cd => World.Dm.data.cardD;
@@ -67,8 +67,8 @@ public class DeckTests
         });
         Assert.Equal(new[] { -1, -1, -1, -1, -1, 1, -1, 1, 0, 1 }, Cd.deck);
 
-        World.NewGame();   // a running campaign: the deck stays as it is
-        Assert.Contains("startBtn: Back to the map", World.Do("click MainMenu CardCollection", "wait 1", "show startBtn"));
+        World.Veteran();   // a running campaign: the deck stays as it is
+        Assert.Contains("startBtn: Back to the map", World.Do("click MainMenu ShowMenu", "click MainMenu CardCollection", "wait 1", "show startBtn"));
         Assert.False(GameObject.Find("clearBtn").GetComponent<Button>().interactable);
     }
 

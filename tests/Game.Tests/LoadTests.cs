@@ -96,7 +96,7 @@ public class LoadTests
         // a new campaign of each other scenario from the menu (the list: expert, newbie, zombies, classic)
         foreach (var (item, country, perk) in new[] { (1, 1, "develop"), (2, 13, "trooploss"), (3, 0, "") })
         {
-            World.Do("click MainMenu NewCampaign", "pick scenarioDD " + item, "click MainMenu ResetGame",
+            World.Do("click MainMenu ShowMenu", "click MainMenu NewCampaign", "pick scenarioDD " + item, "click MainMenu ResetGame",
                 "click Country" + country + " Clicked", "click Confirm AnswerQuest true", "wait 1", "click CollectionManager BackToGame", "wait 3");
             Assert.Equal(country, World.Pd.startCountryID);
             Assert.Equal(perk, PerkEvents());

@@ -33,7 +33,7 @@ public class MenuTests
     {
         World.Veteran();
         World.Pd.xp = 1100;
-        string s = World.Do("click MainMenu OpenCareer", "click CareerPanel SkillTalent 1", "click CareerPanel SkillCurrentTalent", "show CareerPanel");
+        string s = World.Do("click MainMenu ShowMenu", "click MainMenu OpenCareer", "click CareerPanel SkillTalent 1", "click CareerPanel SkillCurrentTalent", "show CareerPanel");
         Assert.Contains("currentLevel: 3", s);
         Assert.Contains("xpBarInfo: 94/801 XP", s);
         Assert.Contains("skilled1: 1/5", s);
@@ -42,7 +42,7 @@ public class MenuTests
         World.Do("click CareerPanel CloseCareer");
         Assert.True(Obj("notifyCareer").activeSelf && Obj("notifyMenuBtn").activeSelf);   // a point is left
 
-        s = World.Do("click MainMenu OpenCareer", "click CareerPanel SkillTalent 1", "click CareerPanel SkillCurrentTalent", "show CareerPanel");
+        s = World.Do("click MainMenu ShowMenu", "click MainMenu OpenCareer", "click CareerPanel SkillTalent 1", "click CareerPanel SkillCurrentTalent", "show CareerPanel");
         Assert.Contains("openPointsTxt: Talent points: 0", s);
         Assert.Equal(2, World.Pd.talents[1]);
         Assert.Contains("! not interactable: skillBtn", World.Do("click CareerPanel SkillCurrentTalent"));
@@ -59,7 +59,7 @@ public class MenuTests
         CareerScreen Open(int xp, int which)
         {
             pd.xp = xp;
-            World.Do("click MainMenu OpenCareer", "click CareerPanel SkillTalent " + which);
+            World.Do("click MainMenu ShowMenu", "click MainMenu OpenCareer", "click CareerPanel SkillTalent " + which);
             var career = Get<CareerScreen>("CareerPanel");
             World.Do("click CareerPanel CloseCareer");
             return career;
@@ -101,7 +101,7 @@ public class MenuTests
         World.Do("click blockClicks Close", "click MainMenu ShowMenu");
         Assert.False(Obj("notifyHQ").activeSelf);          // read: no notice until newer news come
 
-        s = World.Do("click MainMenu HideMenu", "click MainMenu OpenShop", "wait 0.2", "show Shop");
+        s = World.Do("click MainMenu OpenShop", "wait 0.2", "show Shop");
         Assert.Contains("goldPackages0: +100", s);
         Assert.Contains("discountTimer: Sale ends in ", s);
 
@@ -117,7 +117,7 @@ public class MenuTests
     {
         World.Veteran();
         World.Pd.gold = 15;
-        string s = World.Do("click MainMenu OpenShop", "show Shop");
+        string s = World.Do("click MainMenu ShowMenu", "click MainMenu OpenShop", "show Shop");
         Assert.Contains("Name: +3 CMD", s);
         Assert.Contains("Price: 10 Gold", s);
         s = World.Do("click ShopItem#1 BuyIt", "click Shop BuyItem", "show Shop");
@@ -136,7 +136,7 @@ public class MenuTests
         World.Veteran();
         var pd = World.Pd;
         pd.cash = 1500;
-        World.Do("click MainMenu OpenShop", "click ShopItem#0 BuyIt");
+        World.Do("click MainMenu ShowMenu", "click MainMenu OpenShop", "click ShopItem#0 BuyIt");
         Shop shop = GlobalVars.currentShop;
         Assert.Equal("1,000", shop.detailsPrice.text);     // 500$ at turn 0, twice in Expert
         World.Do("click Shop BuyItem");
@@ -164,7 +164,7 @@ public class MenuTests
         // the store keeps its listener in a static, as for a whole app run: let the next start's Purchaser be it
         typeof(Purchaser).GetField("m_StoreController", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).SetValue(null, null);
         World.LeaveTutorial();
-        World.Do("click MainMenu OpenShop", "click Shop BuyGold 80gold");
+        World.Do("click MainMenu ShowMenu", "click MainMenu OpenShop", "click Shop BuyGold 80gold");
         Assert.Equal(0, World.Pd.gold);
         Assert.DoesNotContain("Receipt", World.Do("show"));
 
@@ -181,9 +181,14 @@ public class MenuTests
     {
         World.NewGame();
         var pd = World.Pd;
-        string[] tutorialEnd = { "click QuestManager OpenInfos 0", "click QuestManager RewardQuest" };
-        pd.currentQuests[0] = 8;                            // the tutorial's last quest: its end starts the offer
-        World.Do(tutorialEnd);
+        void LastQuestDone()                                // the tutorial's last quest: its end starts the offer
+        {
+            pd.currentQuests[0] = 8;
+            pd.rewardAvailable[0] = true;
+            GlobalVars.qm.RefreshButtons();
+            World.Do("click QuestManager OpenInfos 0", "click QuestManager RewardQuest");
+        }
+        LastQuestDone();
         Assert.Contains("offerTimeLeft: 1d 23h", World.Do("wait 1.1", "show offerBtn"));
         string s = World.Do("click MainMenu OpenOffer", "wait 1.1", "show Shop");
         Assert.Contains("timeLeft: Offer ends in 1d 23h", s);
@@ -194,8 +199,7 @@ public class MenuTests
         Assert.Contains(pd.events, e => e.type == "goldbonus");
         Assert.Null(GlobalVars.currentShop);
         Assert.False(Obj("offerBtn").activeSelf);
-        pd.currentQuests[0] = 8;                            // the chain's end again (a new campaign while the tutorial runs)
-        World.Do(tutorialEnd);
+        LastQuestDone();                                    // the chain's end again (a new campaign while the tutorial runs)
         Assert.Equal(2L, pd.shopOfferTimestamp);            // taken: not started again
     }
 
@@ -208,7 +212,7 @@ public class MenuTests
         var pd = World.Pd;
         var mm = GlobalVars.mm;
         pd.overallIncome = 12000;
-        World.Do("click MainMenu NewCampaign");
+        World.Do("click MainMenu ShowMenu", "click MainMenu NewCampaign");
         Assert.Equal(new[] { "Expert", "Newbie", "Zombies", "Classic" }, mm.scenarioDD.options.Select(o => o.text));
         Assert.True(mm.compPanel.activeSelf);
         Assert.Equal("100", mm.compensationText.text);
@@ -230,7 +234,7 @@ public class MenuTests
         foreach (var (income, comp) in new[] { (1801, "50"), (9999, "50"), (10000, "100"), (100000, "150"), (1800, null) })
         {
             pd.overallIncome = income;
-            World.Do("click MainMenu NewCampaign");
+            World.Do("click MainMenu ShowMenu", "click MainMenu NewCampaign");
             Assert.Equal(comp != null, mm.compPanel.activeSelf);
             if (comp != null) Assert.Equal(comp, mm.compensationText.text);
         }
@@ -298,7 +302,7 @@ public class MenuTests
     [Fact]
     public void HighscoresListTheFastestByScenarioCountryAndDays()
     {
-        World.NewGame();
+        World.Veteran();
         long now = DateTimeOffset.UtcNow.ToUnixTimeSeconds(), day = 86400;
         var scores = Enumerable.Range(1, 12).Select(i => new { user = "p" + i, scenario = 3, country = 12, seconds = i * 100, time = now - day }).ToList();
         scores.Add(new { user = World.Pd.userServerID, scenario = 3, country = 12, seconds = 1300, time = now - day });
@@ -308,7 +312,7 @@ public class MenuTests
         names[World.Pd.userServerID] = "Me";
         World.OwnServer(JsonSerializer.Serialize(new { scores, names }));
 
-        World.Do("click HighscorePanel SetActive true", "wait 0.2");
+        World.Do("click MainMenu ShowMenu", "click HighscorePanel SetActive true", "wait 0.2");
         var hs = Get<Highscore>("HighscorePanel");
         var buttons = hs.countryParent.GetComponentsInChildren<Text>().Select(t => t.text).ToList();
         Assert.Equal(44, buttons.Count);
@@ -333,7 +337,7 @@ public class MenuTests
         World.Do("pick scenSelect 3", "wait 0.1");         // Classic
         Assert.Equal("No scores yet.", hs.nameTxt.text);
 
-        World.Do("click blockClicks Close", "click HighscorePanel SetActive true", "wait 0.1");   // closed, then opened again
+        World.Do("click blockClicks Close", "click MainMenu ShowMenu", "click HighscorePanel SetActive true", "wait 0.1");   // closed, then opened again
         Assert.StartsWith("<sprite name=\":first:\">1.<pos=60>far\n", hs.nameTxt.text);
     }
 
@@ -342,11 +346,11 @@ public class MenuTests
     [Fact]
     public void SoundAndBatterySaverSwitchAndAreKeptForTheNextStart()
     {
-        World.NewGame();
+        World.Veteran();
         var mm = GlobalVars.mm;
-        string s = World.Do("click MainMenu OpenSettings", "click MainMenu GoogleSignin", "show settingsPanel");
+        string s = World.Do("click MainMenu ShowMenu", "click MainMenu OpenSettings", "show settingsPanel");
         Assert.Contains("SoundOn: Sound", s);
-        Assert.False(mm.gplaySignin.activeSelf);
+        Assert.False(mm.gplaySignin.activeSelf);                        // Google Play's sign-in only on Android
         Assert.Same(mm.checkMarks[1], mm.googlePlayLoggedIn.sprite);   // not signed in
         var music = GlobalVars.pm.GetComponent<AudioSource>();
         Assert.True(music.isPlaying);
@@ -368,7 +372,7 @@ public class MenuTests
         Assert.False(GlobalVars.pm.GetComponent<AudioSource>().isPlaying);
         Assert.True(GlobalVars.mm.soundToggle[1].activeSelf);
         Assert.Equal(20, Application.targetFrameRate);
-        World.Do("click MainMenu SoundOn");
+        World.Do("click MainMenu ShowMenu", "click MainMenu OpenSettings", "click MainMenu SoundOn");
         Assert.True(GlobalVars.pm.GetComponent<AudioSource>().isPlaying);
         ScriptableObject.CreateInstance<SoundPlayer>().Init("open");
         Assert.NotNull(GameObject.Find("SFX"));
@@ -377,19 +381,19 @@ public class MenuTests
     [Fact]
     public void NotificationSliderSchedulesTheCmdNoticeOnCloseAndZeroClearsIt()
     {
-        World.NewGame();
+        World.Veteran();
         World.Pd.cmdPoints = 2;
-        World.Do("click MainMenu OpenSettings", "slide notSlider 5", "click MainMenu CloseSettings");
+        World.Do("click MainMenu ShowMenu", "click MainMenu OpenSettings", "slide notSlider 5", "click MainMenu CloseSettings");
         Assert.Equal("5", GlobalVars.mm.notNumber.text);
         var notice = NotificationService.Pending.Single(n => n.id == 1);
         Assert.InRange((notice.fireTime - DateTime.Now).TotalSeconds, 2395, 3600);   // two turns of 20 min and the current one
         Assert.Contains("5", notice.text);
 
-        World.Do("click MainMenu OpenSettings", "slide notSlider 3", "click MainMenu CloseSettings");
+        World.Do("click MainMenu ShowMenu", "click MainMenu OpenSettings", "slide notSlider 3", "click MainMenu CloseSettings");
         Assert.InRange((NotificationService.Pending.Single(n => n.id == 1).fireTime - DateTime.Now).TotalSeconds, 0, 1200);
         World.Start(World.DataDir);
         Assert.Equal("3", GlobalVars.mm.notNumber.text);   // the slider set from the setting shows it
-        World.Do("click MainMenu OpenSettings", "slide notSlider 0", "click MainMenu CloseSettings");
+        World.Do("click MainMenu ShowMenu", "click MainMenu OpenSettings", "slide notSlider 0", "click MainMenu CloseSettings");
         Assert.DoesNotContain(NotificationService.Pending, n => n.id == 1);
         Assert.Equal(0, PlayerPrefs.GetInt("notification"));
     }
@@ -399,7 +403,7 @@ public class MenuTests
     [Fact]
     public void MenuShowsCampaignTimeAndScenarioTipsCloseAndBermudaUnlocksCard21()
     {
-        World.NewGame();
+        World.Veteran();
         var pd = World.Pd;
         pd.campaignStarted = DateTime.Now.Ticks - new TimeSpan(1, 2, 3, 4).Ticks;
         pd.currentScenario = 1;
