@@ -41,14 +41,14 @@ public static class Blanks
         "fillIn detailView useBtn detailView discardBtn detailView resDisplayTxt detailView notenoughResTxt detailView " +
         "confirmCardDeploy countrySelectPanel cardDescription countrySelectPanel countryError countrySelectPanel cardPreview countrySelectPanel " +
         "questTitle questInfos questDescription questInfos questProgress questInfos rewardIcon questInfos rewardAmount questInfos " +
-        "claimBtn questInfos tutBtn questInfos adBtn questInfos adText questInfos treasureImg questInfos questFinished questInfos " +
+        "claimBtn questInfos tutBtn questInfos adBtn questInfos adText adBtn treasureImg questInfos questFinished questInfos " +
         "showGold shopPanel showBooster shopPanel showCash shopPanel showCMD shopPanel priceTags shopPanel " +
         "goldPackages shopPanel saleBanners shopPanel discountTimer shopPanel detailsTitle itemDetails detailsDesc itemDetails " +
         "detailsPrice itemDetails detailsImg itemDetails detailCostImgs itemDetails buyBtn itemDetails timeLeft offerPopup " +
         "fillBigCard detailView removeBtn detailView destroyPanel detailView destroyRes destroyPanel destroyResTxt destroyPanel " +
         "destroy1 destroyPanel destroy10 destroyPanel currentResTxt destroyPanel cards boosterPanel cardBacks boosterPanel " +
         "talentTitle talentDetails talentDesc talentDetails skillBtn talentDetails detailSkilled talentDetails " +
-        "detailTalentImg talentDetails detailsOpenPoints talentDetails bubble panel handPanel cardPanel");
+        "detailTalentImg talentDetails detailsOpenPoints talentDetails bubble panel handPanel cardPanel scenLabel scenPanel scenIcon scenPanel");
 
     // Blanks whose parent object the code switches or animates: they get a holder of their own.
     static readonly HashSet<string> Held = new HashSet<string> { "resDisplayTxt", "cardResTxt", "levelTxt", "armyShield" };

@@ -124,7 +124,9 @@ public static class Scenes
 
         Child(panel, "CampaignTimer", typeof(CampaignTimer));
         Child(panel, "ScenarioLabel", typeof(ScenarioLabel));
-        Child(Obj("HUD", typeof(ToolTips)), "Bermuda", typeof(Button), typeof(CountBermuda)).GetComponent<Button>().interactable = false;
+        var bermuda = Child(Obj("HUD", typeof(ToolTips)), "Bermuda", typeof(Button), typeof(CountBermuda)).GetComponent<Button>();
+        bermuda.interactable = false;
+        quests.GetComponent<QuestManager>().bBtn = bermuda;
         Fill(Prefabs.All());
     }
 

@@ -245,7 +245,10 @@ public class CardTests
         Assert.True(World.Pd.rewardAvailable[0]);
         Assert.True(GlobalVars.qm.claimBtn.activeSelf);
         Assert.True(World.Pd.bermudaUnlocked);
-        Assert.True(GlobalVars.qm.bBtn.interactable);
+        Assert.True(GameObject.Find("Bermuda").GetComponent<Button>().interactable);   // the HUD's button, at once
+
+        Quest(7, done: false);   // Hidden Treasure: no ad behind it
+        Assert.DoesNotContain("adText", World.Do("click QuestManager OpenInfos 0", "show questInfos"));
     }
 
     // ---- 10 treasure hunt ----

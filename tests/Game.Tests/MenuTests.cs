@@ -416,6 +416,7 @@ public class MenuTests
         pd.currentScenario = 3;
         World.Do("click MainMenu HideMenu", "click MainMenu ShowMenu");
         Assert.False(label.scenPanel.activeSelf);          // Expert has no label
+        Assert.DoesNotContain("scenLabel", World.Do("show MainMenu"));
 
         var tips = Get<ToolTips>("HUD");
         World.Do("click MainMenu HideMenu", "click HUD ShowTip 2");

@@ -176,7 +176,6 @@ public class Tutorial : MonoBehaviour
                 WarRoomStep();
                 return;
             }
-            GlobalVars.pl.ActivateTreasure();
         }
         Show(Loca.GetString("tutorial.sixth"));
         ShowArrow(0);
