@@ -133,7 +133,7 @@ public static class Wiring
         foreach (string line in Table)
         {
             int eq = line.IndexOf(" = ");
-            string[] listeners = line.Substring(eq + 1 + (eq < 0 ? 0 : 2)).Split("; ");
+            string[] listeners = (eq < 0 ? line : line.Substring(eq + 3)).Split("; ");
             string control = eq < 0 ? null : line.Substring(0, eq);
             if (control == null) yield return new Wire { listeners = listeners };
             else if (control.StartsWith("["))
