@@ -73,8 +73,8 @@ public static class Wiring
 
     /// <summary>The controls wired to run METHOD with these arguments on the object.</summary>
     public static IEnumerable<Wire> Find(GameObject target, string method, string[] args) =>
-        Wires().Where(wire => wire.listeners.Select(l => l.Split(' ')).Any(w => Resolve(w[0], wire.control) == target
-            && (w[1] == method || w[1].EndsWith("." + method) && !method.Contains('.')) && w.Skip(2).SequenceEqual(args)));
+        Wires().Where(wire => wire.listeners.Select(l => l.Split(' ')).Any(w => (w[1] == method || w[1].EndsWith("." + method) && !method.Contains('.'))
+            && w.Skip(2).SequenceEqual(args) && Resolve(w[0], wire.control) == target));
 
     /// <summary>Hands the value of each slider and dropdown that the scene wires on to its listeners.</summary>
     public static void Attach()
