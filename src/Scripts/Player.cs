@@ -105,6 +105,7 @@ public class Player : MonoBehaviour
         this.dm = GlobalVars.dm;
         this.data = this.dm.data.playerD;
         this.countries = this.dm.countries;
+        this.JumpToSavedCam();
         GlobalVars.iap.Init();
 
         this.saveNewGame = newGame;

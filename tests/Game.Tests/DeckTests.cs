@@ -68,8 +68,11 @@ public class DeckTests
         Assert.Equal(new[] { -1, -1, -1, -1, -1, 1, -1, 1, 0, 1 }, Cd.deck);
 
         World.Veteran();   // a running campaign: the deck stays as it is
+        Camera.main.transform.position = new Vector3(300f, 20f, -90f);   // where the player panned the map
         Assert.Contains("startBtn: Back to the map", World.Do("click MainMenu ShowMenu", "click MainMenu CardCollection", "wait 1", "show startBtn"));
         Assert.False(GameObject.Find("clearBtn").GetComponent<Button>().interactable);
+        World.Do("click CollectionManager BackToGame", "wait 3");
+        Assert.Equal(new Vector3(300f, 20f, -90f), Camera.main.transform.position);   // the map as the player left it
     }
 
     [Fact]
