@@ -48,7 +48,8 @@ public static class Blanks
         "fillBigCard detailView removeBtn detailView destroyPanel detailView destroyRes destroyPanel destroyResTxt destroyPanel " +
         "destroy1 destroyPanel destroy10 destroyPanel currentResTxt destroyPanel cards boosterPanel cardBacks boosterPanel " +
         "talentTitle talentDetails talentDesc talentDetails skillBtn talentDetails detailSkilled talentDetails " +
-        "detailTalentImg talentDetails detailsOpenPoints talentDetails bubble panel handPanel cardPanel scenLabel scenPanel scenIcon scenPanel");
+        "detailTalentImg talentDetails detailsOpenPoints talentDetails bubble panel handPanel cardPanel scenLabel scenPanel scenIcon scenPanel " +
+        "getTreasure treasure");
 
     // Blanks whose parent object the code switches or animates: they get a holder of their own.
     static readonly HashSet<string> Held = new HashSet<string> { "resDisplayTxt", "cardResTxt", "levelTxt", "armyShield" };
@@ -57,6 +58,9 @@ public static class Blanks
     static readonly HashSet<string> Shown = new HashSet<string> { "handPanel", "cardPanel", "cardResPanel", "collection", "deck",
         "container", "countryParent", "directionParent", "shopPanel", "menuBtns", "otherSettings", "questPlaceHolders",
         "iconTargets", "tipPositions", "talentAvailable", "cards", "attackerTxt", "defenderTxt", "removeBtn", "shopBtn", "soundToggle0", "batteryToggle1" };
+
+    // The texts that blanks hold before the code writes them.
+    static readonly Dictionary<string, string> Texts = Pairs("goldPackages0 +80 goldPackages1 +500 goldPackages2 +1200 goldPackages3 +2500 goldPackages4 +6500");
 
     static readonly Dictionary<string, int> Lengths = new Dictionary<string, int> { ["countryIMGs"] = 43, ["lbIDs"] = 43 };
 
@@ -160,6 +164,7 @@ public static class Blanks
             made.Add(g);
             if (t != typeof(GameObject) && t != typeof(Transform) && t != typeof(RectTransform)) Add(g, t);
             if (Shape.TryGetValue(field, out var extra)) foreach (var x in extra) Add(g, x);
+            if (Texts.TryGetValue(name, out var text)) g.GetComponent<Text>().text = text;
             if (field == "questBtns") Make("Icon", g.transform, typeof(Image));   // GetComponentsInChildren<Image>()[1]
             if (field == "blockClicks") shared[field] = g;
             var mbs = g.GetComponents<MonoBehaviour>().Where(m => m.GetType().Assembly == Game).ToList();

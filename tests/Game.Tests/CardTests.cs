@@ -271,6 +271,7 @@ public class CardTests
         Assert.Equal(90f, arrow.localEulerAngles.z, 1f);   // the treasure lies to the left
         Assert.NotNull(t.transform.Find("Probe(Clone)"));
         Assert.False(t.treasure.activeSelf);
+        Assert.Contains("! not shown: getTreasure", World.Do("click CanvasWorld CollectTreasure"));   // nothing found yet
 
         long cash = World.Pd.cash;
         TapOn(t.treasure.transform.position);
