@@ -103,8 +103,12 @@ public static class Scenes
         Label(panel, "OpenSettings", "ui.settings");
         Label(panel, "Highscores", "ui.highscores");
         var settings = mm.settingsPanel = Hidden(menu, "settingsPanel");
-        foreach (var (n, k) in new[] { ("SoundOn", "ui.sound"), ("BatteryOn", "ui.battery"), ("OnNotificationChange", "ui.notification"), ("GoogleSignin", "ui.googleplay") })
+        foreach (var (n, k) in new[] { ("SoundOn", "ui.sound"), ("BatteryOn", "ui.battery"), ("OnNotificationChange", "ui.notification") })
             Label(settings, n, k);
+        var gplay = mm.gplaySignin = Child(settings, "gplaySignin");   // the Google Play row
+        Label(gplay, "GoogleSignin", "ui.googleplay");
+        Label(gplay, "ShowAchievements", "ui.achievements");
+        Label(gplay, "OpenLeaderboards", "ui.leaderboards");
         var camp = mm.newCampPanel = Hidden(menu, "newCampPanel");
         Label(camp, "ResetGame", "ui.start");
         var list = Child(camp, "ScenarioList");
@@ -117,6 +121,7 @@ public static class Scenes
         menu.GetComponent<HQ>().newsPrefab = Prefabs.Get("NewsItem");
         var score = Hidden(menu, "HighscorePanel", typeof(Highscore));
         score.GetComponent<Highscore>().countryPrefab = Prefabs.Get("HighscoreCountry");
+        Label(score, "ReportUser", "ui.report");
 
         var quests = Obj("QuestManager", typeof(QuestManager), typeof(Tutorial));
         quests.GetComponent<QuestManager>().questConfig = Content.QuestConfig();

@@ -2,9 +2,10 @@
 // onClick, an EventTrigger's drag, a slider's or dropdown's onValueChanged). One line a control:
 //   control = listener; listener ...    (the listeners in the order they run)
 // The control: an object's name; Component.field (#i an array's element, #* each one, * in its listeners the index);
-// [Component] each object that holds it, "." in its listeners, # the number its name ends with. No control: the
-// listener's own object is tapped. A listener: Object [Component.]Method [argument]; a slider's or dropdown's
-// listener without one takes the new value. Where two controls run the same listener, a tap reaches the one shown.
+// [Component] each object that holds it, "." in its listeners, # the number its name ends with; [Component].field that
+// field's object in each, "." still the holder. No control: the listener's own object is tapped. A listener: Object
+// [Component.]Method [argument]; a slider's or dropdown's listener without one takes the new value. Where two controls
+// run the same listener, a tap reaches the one shown.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -43,8 +44,9 @@ public static class Wiring
         "MainMenu.batteryToggle#0 = MainMenu BatteryOff", "MainMenu.batteryToggle#1 = MainMenu BatteryOn",
         "MainMenu.notSlider = MainMenu OnNotificationChange", "MainMenu.gplaySignin = MainMenu GoogleSignin",
         "MainMenu.settingsPanel = MainMenu CloseSettings", "MainMenu.scenarioDD = MainMenu DropDownChanged", "ResetGame = MainMenu ResetGame",
-        "[FillNewsItem] = . LinkClicked", "Highscore.dayOptions#* = HighscorePanel ChangeDays *",
-        "Highscore.scenSelect = HighscorePanel ChangeScenario", "[SelectHighscoreCountry] = . Selected",
+        "[FillNewsItem].linkButton = . LinkClicked", "Highscore.dayOptions#* = HighscorePanel ChangeDays *",
+        "Highscore.scenSelect = HighscorePanel ChangeScenario", "[SelectHighscoreCountry] = . Selected", "ReportUser = HighscorePanel ReportUser",
+        "ShowAchievements = Data ShowAchievements", "OpenLeaderboards = Data OpenLeaderboards", "MainMenu.versionText = MainMenu TapSavegames",
         // the career and the shop (prefabs)
         "CareerScreen.skilled#* = CareerPanel SkillTalent *", "CareerScreen.skillBtn = CareerPanel SkillCurrentTalent", "CareerPanel CloseCareer",
         "[BuyItem] = . BuyIt", "Shop.buyBtn = Shop BuyItem", "Shop.itemDetails = Shop HideDetails", "Shop KillShop",
@@ -59,22 +61,22 @@ public static class Wiring
         "CollectionManager.shopBtn = CollectionManager OpenShop", "BoosterAnimation.cards#* = BoosterAnimation DrawCard *",
         "DeckTutorial.tutorialReopen = DeckTutorial ReopenTutorial",
         // the globe
-        "Globe BackGlobe.GoBack", "Globe ChangeScenes.LoadXMainscene",
+        "Globe BackGlobe.GoBack", "Globe ChangeScenes.LoadXMainscene", "Globe ChangeScenes.LoadXDeckbuilder",
     };
 
     static readonly Assembly Game = typeof(DataManager).Assembly;
 
-    // A control found in the scene: its object (null when it is the listener's own) and its listeners.
+    // A control found in the scene: its object (null when it is the listener's own), the object "." stands for, and its listeners.
     public class Wire
     {
-        public GameObject control;
+        public GameObject control, self;
         public string[] listeners;
     }
 
     /// <summary>The controls wired to run METHOD with these arguments on the object.</summary>
     public static IEnumerable<Wire> Find(GameObject target, string method, string[] args) =>
         Wires().Where(wire => wire.listeners.Select(l => l.Split(' ')).Any(w => (w[1] == method || w[1].EndsWith("." + method) && !method.Contains('.'))
-            && w.Skip(2).SequenceEqual(args) && Resolve(w[0], wire.control) == target));
+            && w.Skip(2).SequenceEqual(args) && Resolve(w[0], wire.self) == target));
 
     /// <summary>Hands the value of each slider and dropdown that the scene wires on to its listeners.</summary>
     public static void Attach()
@@ -92,7 +94,7 @@ public static class Wiring
         foreach (string l in wire.listeners)
         {
             string[] w = l.Split(' ');
-            var g = Resolve(w[0], wire.control);
+            var g = Resolve(w[0], wire.self);
             if (g == null) continue;
             Call(g, w[1], w.Length > 2 ? w.Skip(2).ToArray() : value != null ? new[] { value } : new string[0], w.Length == 2 && value != null);
         }
@@ -138,11 +140,13 @@ public static class Wiring
             if (control == null) yield return new Wire { listeners = listeners };
             else if (control.StartsWith("["))
             {
-                var type = Game.GetType(control.Trim('[', ']'));
+                string[] p = control.TrimStart('[').Split("].");
+                var type = Game.GetType(p[0].TrimEnd(']'));
                 foreach (var c in all.Where(type.IsInstanceOfType))
                 {
                     string n = new string(c.name.Replace("(Clone)", "").Reverse().TakeWhile(char.IsDigit).Reverse().ToArray());
-                    yield return new Wire { control = c.gameObject, listeners = listeners.Select(l => l.Replace(" #", " " + n)).ToArray() };
+                    var at = p.Length > 1 ? Obj(type.GetField(p[1]).GetValue(c)) : c.gameObject;
+                    yield return new Wire { control = at, self = c.gameObject, listeners = listeners.Select(l => l.Replace(" #", " " + n)).ToArray() };
                 }
             }
             else if (!control.Contains('.'))
@@ -167,10 +171,10 @@ public static class Wiring
 
     static GameObject Obj(object o) => o is Component c ? c.gameObject : (GameObject)o;
 
-    // A listener's object: "." the control, else the scene object of that name (hidden ones too).
-    static GameObject Resolve(string name, GameObject control)
+    // A listener's object: "." the wire's own, else the scene object of that name (hidden ones too).
+    static GameObject Resolve(string name, GameObject self)
     {
-        if (name == ".") return control;
+        if (name == ".") return self;
         var found = Engine.Roots.SelectMany(r => r.GetComponentsInChildren<Transform>(true)).FirstOrDefault(t => t.name.Replace("(Clone)", "") == name);
         return found?.gameObject;
     }

@@ -97,6 +97,7 @@ public class MenuTests
         string s = World.Do("click MainMenu ShowMenu", "click MainMenu ShowMenu", "click MainMenu OpenHQ", "show hqPanel");
         Assert.Equal(new[] { "Gold sale", "Zombie scenario", "Welcome, Commander" }, Texts(s, "titleTxt"));
         Assert.Contains("dateTxt: 09/01/2025", s);
+        Assert.Contains("! not shown: linkButton", World.Do("click NewsItem LinkClicked"));   // no link, no button
         Assert.False(Obj("notifyHQ").activeSelf);
         World.Do("click blockClicks Close", "click MainMenu ShowMenu");
         Assert.False(Obj("notifyHQ").activeSelf);          // read: no notice until newer news come
@@ -120,6 +121,7 @@ public class MenuTests
         string s = World.Do("click MainMenu ShowMenu", "click MainMenu OpenShop", "show Shop");
         Assert.Contains("Name: +3 CMD", s);
         Assert.Contains("Price: 10 Gold", s);
+        Assert.Contains("goldPackages4: +6500", s);   // no sale
         s = World.Do("click ShopItem#1 BuyIt", "click Shop BuyItem", "show Shop");
         Assert.Equal((5, 3), (World.Pd.gold, World.Pd.cmdPoints));
         Assert.Contains("showGold: 5", s);
@@ -339,6 +341,7 @@ public class MenuTests
 
         World.Do("click blockClicks Close", "click MainMenu ShowMenu", "click HighscorePanel SetActive true", "wait 0.1");   // closed, then opened again
         Assert.StartsWith("<sprite name=\":first:\">1.<pos=60>far\n", hs.nameTxt.text);
+        Assert.Contains("OpenURL: mailto:", World.Do("click HighscorePanel ReportUser"));
     }
 
     // ---- 17 Settings ----
@@ -459,6 +462,12 @@ public class MenuTests
         Assert.Single(Engine.Roots, r => r.name == "Music(Clone)");   // the old music went with Data
         Assert.Contains("Country12/Army12/ArmyText: 130", s);
         Assert.Contains("nextTurnTxt: ", s);
+
+        s = World.Do("click Player LoadGlobe", "wait 0.1", "click Globe LoadXDeckbuilder", "wait 1", "show startBtn");
+        Assert.Contains("startBtn: Back to the map", s);
+        s = World.Do("click CollectionManager BackToGame", "wait 3", "show");
+        Assert.Equal((12, 777L), (World.Pd.startCountryID, World.Pd.cash));
+        Assert.Contains("Country12/Army12/ArmyText: 130", s);
     }
 
     // ---- 25 Balance simulator ----
