@@ -173,6 +173,7 @@ public class DataManager : MonoBehaviour
     {
         byte[] bytez = System.Convert.FromBase64String(eventData);
         BinaryFormatter binForm = new BinaryFormatter();
+        binForm.Binder = new EventBinder();
         MemoryStream memStream = new MemoryStream(bytez);
         EventData toLoad = binForm.Deserialize(memStream) as EventData;
         cloudData.playerD.events = toLoad.events;

@@ -62,6 +62,7 @@ public class LoadSaveTest : MonoBehaviour
     {
         byte[] bin = Convert.FromBase64String(eventData);
         BinaryFormatter binaryFormatter = new BinaryFormatter();
+        binaryFormatter.Binder = new EventBinder();
         MemoryStream memoryStream = new MemoryStream(bin);
 
         eventBinary = binaryFormatter.Deserialize(memoryStream) as EventData;
