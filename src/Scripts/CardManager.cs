@@ -212,7 +212,7 @@ public class CardManager : MonoBehaviour {
 		dm.data.cardD.deckPosition++;
 		if(dm.data.cardD.deckPosition < 10) {
 			dm.data.cardD.currentHand[savedPosition] = dm.data.cardD.deck[dm.data.cardD.deckPosition];
-		} else {
+		} else if(dm.data.cardD.deckPosition == 12) {
 			dm.data.cardD.deckPosition = 0;
 		}
 		dm.SaveData();

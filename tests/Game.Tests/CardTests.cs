@@ -55,6 +55,13 @@ public class CardTests
         World.Start(World.DataDir);
         Play("Card2", "wait 3");
         Assert.Equal("Diversity,Mobilization,Recon,Mobilization", Names(World.Do("show handPanel"), "/Name: "));
+
+        World.Dm.data.cardD.currentHand = new[] { 21, 1, 2 };   // Cthulhu at the deck's end: the new cycle waits for the hand
+        World.Dm.data.cardD.deckPosition = 9;
+        World.Dm.SaveData();
+        World.Start(World.DataDir);
+        Play("Card21", "wait 3");
+        Assert.Equal("Mobilization,Recon,Diversity", Names(World.Do("show handPanel"), "/Name: "));
     }
 
     [Fact]

@@ -41,6 +41,8 @@ public class DeckTests
 
         World.Do("click CollectionManager HideDetails", "click deck/Card5 OpenDetails", "click CollectionManager RemoveCardFromDeck");
         Assert.Equal(new[] { -1, 5 }, Cd.deck.Take(2));
+        World.Do("click Holder/Card1 OpenDetails", "click CollectionManager HideDetails", "click deck/Slot Click");
+        Assert.Equal(-1, Cd.deck[0]);   // a card looked at and put back is not chosen
 
         foreach (var (card, n) in new[] { (1, 5), (0, 3), (2, 1) })
         {

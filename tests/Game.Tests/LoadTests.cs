@@ -314,5 +314,6 @@ public class LoadTests
         Assert.Equal(events, Types(cloud.playerD.events));
         Assert.Equal(local.countryD.Select(c => c.army1), cloud.countryD.Select(c => c.army1));
         Assert.Equal(local.cardD.deck, cloud.cardD.deck);
+        Assert.Equal(cloud.playedIndex, (long)cloud.playedTime.TotalSeconds);   // the played time came along: a second a save
     }
 }

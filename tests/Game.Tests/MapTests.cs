@@ -72,6 +72,12 @@ public class MapTests
         Assert.Contains("Army12/ArmyText: 65", s);
         Assert.Contains("bubble: Promotion! You earned a talent point", s);
         Assert.False(GlobalVars.ma.selected);
+
+        // held on a country with no army: no slider, nothing moves
+        C(5).army1 = 0;
+        s = Select(5);
+        Assert.DoesNotContain("Exception", s);
+        Assert.False(GlobalVars.ma.selected);
     }
 
     [Fact]

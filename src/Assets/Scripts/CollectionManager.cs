@@ -513,6 +513,7 @@ public class CollectionManager : MonoBehaviour
         detailView.SetActive(false);
         destroyPanel.SetActive(false);
         cardOpened = false;
+        savedCardID = -1;
         RefreshDeck();
     }
 

@@ -8,8 +8,11 @@ public class Data_v4 : Data
     public Player_Data_v2 playerD;
     public Country_Data[] countryD;
     public Card_Data cardD;
-    public TimeSpan playedTime;
+    public long playedTicks;
     public long playedIndex;
+
+    // kept in ticks: JsonUtility (the cloud save) writes no TimeSpan
+    public TimeSpan playedTime { get { return new TimeSpan(playedTicks); } set { playedTicks = value.Ticks; } }
 
     public Data_v4()
     {

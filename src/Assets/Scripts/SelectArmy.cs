@@ -102,18 +102,18 @@ public class SelectArmy : MonoBehaviour
             holdTime -= Time.deltaTime;
         }
 
-        if (holdTime <= 0f && holdTime > -1f && !ma.selected)
+        if (holdTime <= 0f && holdTime > -1f && !ma.selected && currentArmy != -1)
         {
             if (Application.platform == RuntimePlatform.WindowsEditor)
             {
-                offSet += (savePosition - Input.mousePosition);
+                offSet = (savePosition - Input.mousePosition);
             }
             else
             {
                 if (Input.touchCount > 0)
                 {
-                    offSet.x += (savePosition.x - Input.touches[0].position.x);
-                    offSet.y += (savePosition.y - Input.touches[0].position.y);
+                    offSet.x = (savePosition.x - Input.touches[0].position.x);
+                    offSet.y = (savePosition.y - Input.touches[0].position.y);
                 }
             }
             offSet *= (800f / Screen.width);
