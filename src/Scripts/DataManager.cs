@@ -879,6 +879,7 @@ public class DataManager : MonoBehaviour
         {
             if (GlobalVars.fl != null)
             {// not on intro scene which caused bugs before
+                data.playerD.lastLogout = System.DateTime.Now.Ticks;
                 if (world != null)
                 {
                     MoveArmy ma = GlobalVars.ma;
@@ -895,8 +896,6 @@ public class DataManager : MonoBehaviour
                 {
                     SaveData();
                 }
-
-                data.playerD.lastLogout = System.DateTime.Now.Ticks;
             }
         }
     }

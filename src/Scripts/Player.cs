@@ -521,7 +521,10 @@ public class Player : MonoBehaviour
                     this.data.playerName = string.Empty; // reset when name is removed anywhere
                 }
 
-                int.TryParse(rankText.data, out rank);
+                if (!int.TryParse(rankText.data, out rank))
+                {
+                    rank = -1;
+                }
             }
 
             if (rank != -1 && rankText.responseCode != 200102)

@@ -74,7 +74,7 @@ public class GooglePlayManager : MonoBehaviour
 	{
 		if(PlayGamesPlatform.Instance != null && PlayGamesPlatform.Instance.IsAuthenticated())
 		{
-            spinner.SetActive(true);
+            spinner.SetActive(GlobalVars.dm.data.playerD.currentScenario == 0);
             if (GlobalVars.dm.data.playerD.currentScenario == 0)
             {
                 Social.ReportScore(toPost, "LEADERBOARD_ID_SCENARIO_0", (bool success) =>

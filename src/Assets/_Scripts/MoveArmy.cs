@@ -211,8 +211,8 @@ public class MoveArmy : MonoBehaviour {
 					nearbyCountries.Add (c);
 				}
 			}
+			bonus = bonus / (1f + (dm.data.playerD.talents [9] * GlobalVars.talentValues [9]) / 100f);
 			foreach (Country c in nearbyCountries) {
-				bonus = bonus / (1f + (dm.data.playerD.talents [9] * GlobalVars.talentValues [9]) / 100f);
 				if (!c.data.zombieCountry) {
 					c.data.relation += (0.032f * bonus) * Mathf.Clamp (3f / nearbyCountries.Count, 0.4f, 0.8f);
 				}
@@ -231,8 +231,8 @@ public class MoveArmy : MonoBehaviour {
 					nearbyCountries.Add (c);
 				}
 			}
+			bonus = bonus / (1f + (dm.data.playerD.talents [9] * GlobalVars.talentValues [9]) / 100f);
 			foreach (Country c in nearbyCountries) {
-				bonus = bonus / (1f + (dm.data.playerD.talents [9] * GlobalVars.talentValues [9]) / 100f);
 				if (!c.data.zombieCountry) {
 					c.data.relation += (0.0085f * bonus) * Mathf.Clamp (3f / nearbyCountries.Count, 0.3f, 0.8f);
 				}
@@ -440,7 +440,7 @@ public class MoveArmy : MonoBehaviour {
 		saveReinforces = 0;
 		if (defender.data.army1 == 0) {
 			CountryConquered (attacker, defender);
-		} else if (!defender.data.playerCountry) {
+		} else if (!defender.data.playerCountry && attacker.data.playerCountry) {
 			if (dm.data.playerD.cmdPoints >= savedCost && dm.data.countryD[countryID].army2 > 0) {
 				Invoke ("ReShowMovePanel", 2.1f);
 			} else {

@@ -24,6 +24,9 @@ public class SoundPlayer : ScriptableObject {
 			src.playOnAwake = false;
 			src.clip = clip;
 			src.loop = !autoDestroy;
+			if(volume >= 0){
+				src.volume = volume;
+			}
 			src.Play();
 
 			if(autoDestroy){

@@ -44,8 +44,7 @@ public class AIAttack : MonoBehaviour
                 {
                     aiAttackList.Add(dm.countries[i]);
                 }
-
-                if (!dm.countries[i].data.playerCountry)
+                else if (!dm.countries[i].data.playerCountry)
                 {
                     aiAttackList.Add(dm.countries[i]);
                 }
