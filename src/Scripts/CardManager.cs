@@ -65,7 +65,7 @@ public class CardManager : MonoBehaviour {
 
 		for(int i = 0; i < 3; i++) {
 			if(dm.data.cardD.currentHand[i] != -1) {
-				hand[i] = (GameObject)Instantiate(allCards[dm.data.cardD.currentHand[i]]);
+				hand[i] = Instantiate(allCards[dm.data.cardD.currentHand[i]]);
 				hand[i].transform.SetParent(handPanel.transform, false);
 				hand[i].GetComponent<RectTransform>().anchoredPosition = new Vector2(-100*i + 102, -18);
 				hand[i].GetComponent<Card>().SetCardManager(i, ShowDetails);
@@ -181,7 +181,7 @@ public class CardManager : MonoBehaviour {
 	void CreateNewCard() {
 		if(dm.data.cardD.deckPosition < 10 && dm.data.cardD.deckPosition != 0) {
 			DestroyImmediate(hand[3]);
-			hand[savedPosition] = (GameObject)Instantiate(allCards[dm.data.cardD.deck[dm.data.cardD.deckPosition]]);
+			hand[savedPosition] = Instantiate(allCards[dm.data.cardD.deck[dm.data.cardD.deckPosition]]);
 			hand[savedPosition].transform.SetParent(handPanel.transform, false);
 			hand[savedPosition].GetComponent<RectTransform>().anchoredPosition = new Vector2(-100*savedPosition + 102, -18);
 			hand[savedPosition].GetComponent<Card>().SetCardManager(savedPosition, ShowDetails);
@@ -229,7 +229,7 @@ public class CardManager : MonoBehaviour {
 			replaceID = Random.Range(0, allCards.Count);
 		}
 
-		hand[savedPosition] = (GameObject)Instantiate(allCards[replaceID]);
+		hand[savedPosition] = Instantiate(allCards[replaceID]);
 		hand[savedPosition].transform.SetParent(handPanel.transform, false);
 		hand[savedPosition].GetComponent<RectTransform>().anchoredPosition = new Vector2(-100*savedPosition + 102, -18);
 		hand[savedPosition].GetComponent<Card>().SetCardManager(savedPosition, ShowDetails);
@@ -239,11 +239,11 @@ public class CardManager : MonoBehaviour {
 
 	void CreateNextCard() {
 		if(dm.data.cardD.deckPosition < 9) {
-			hand[3] = (GameObject)Instantiate(allCards[dm.data.cardD.deck[dm.data.cardD.deckPosition+1]]);
+			hand[3] = Instantiate(allCards[dm.data.cardD.deck[dm.data.cardD.deckPosition+1]]);
 			hand[3].transform.SetParent(handPanel.transform, false);
 			hand[3].GetComponent<RectTransform>().anchoredPosition = new Vector2(202, -18);
 		} else {
-			hand[3] = (GameObject)Instantiate(allCards[dm.data.cardD.deck[0]]);
+			hand[3] = Instantiate(allCards[dm.data.cardD.deck[0]]);
 			hand[3].transform.SetParent(handPanel.transform, false);
 			hand[3].GetComponent<RectTransform>().anchoredPosition = new Vector2(202, -18);
 		}

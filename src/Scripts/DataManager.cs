@@ -345,11 +345,11 @@ public class DataManager : MonoBehaviour
                 {
                     if (cloud)
                     {
-                        cloudData = (Data_v4)(object)loader;
+                        cloudData = (Data_v4)loader;
                     }
                     else
                     {
-                        data = (Data_v4)(object)loader;
+                        data = (Data_v4)loader;
                     }
                     Debug.Log("Data version: " + data.version);
                 }
@@ -868,8 +868,7 @@ public class DataManager : MonoBehaviour
         BinaryFormatter binForm = new BinaryFormatter();
         MemoryStream memStream = new MemoryStream();
         binForm.Serialize(memStream, toSerialize);
-        string serial = System.Convert.ToBase64String(memStream.GetBuffer());
-        return serial;
+        return System.Convert.ToBase64String(memStream.GetBuffer());
     }
 
     private void OnApplicationPause(bool status)

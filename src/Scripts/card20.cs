@@ -5,8 +5,7 @@ public class card20 : cardBase {
 	public override void Activate(CardManager caller) {		
 		pl = GlobalVars.pl;
 		pl.ChangeCmdPoints(2);
-		CardManager cm = pl.gameObject.GetComponent<CardManager>();
-		cm.CreateRandomCard();
+		pl.gameObject.GetComponent<CardManager>().CreateRandomCard();
 	}
 
 	public override string GetDescription() {

@@ -8,7 +8,7 @@ public class card23 : cardBase {
 		dm.data.playerD.cmdChance = dm.data.playerD.cmdChance + 0.05f;
 		GlobalVars.bermuda.deeper = 10f;
 		caller.DiscardCard();
-		GameObject probe = (GameObject)Instantiate(probePrefab);
+		GameObject probe = Instantiate(probePrefab);
 
 		foreach(Image i in probe.GetComponentsInChildren<Image>()) {
 			i.color = new Color(0.3f, 1f, 0.3f, 0.5f);

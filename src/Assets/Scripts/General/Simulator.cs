@@ -131,7 +131,7 @@ public class Simulator : MonoBehaviour {
 			BuildOption newOption = new BuildOption();
 			newOption.countryID = i;
 			newOption.cost = Mathf.RoundToInt(Mathf.Pow(unitTypes[0].cost, 1f + 0.1f * playerCountries[i].buildings[0]));
-			newOption.ROI = (float)unitTypes[0].income / (float)newOption.cost;
+			newOption.ROI = (float)unitTypes[0].income / newOption.cost;
 			newOption.buildID  = 0;
 			options.Add (newOption);
 
@@ -139,7 +139,7 @@ public class Simulator : MonoBehaviour {
 				newOption = new BuildOption ();
 				newOption.countryID = i;
 				newOption.cost = Mathf.RoundToInt(Mathf.Pow(unitTypes [1].cost, 1f + 0.1f * playerCountries [i].buildings [1]));
-				newOption.ROI = (float)unitTypes [1].income / (float)newOption.cost;
+				newOption.ROI = (float)unitTypes [1].income / newOption.cost;
 				newOption.buildID = 1;
 				options.Add (newOption);
 			}
@@ -148,7 +148,7 @@ public class Simulator : MonoBehaviour {
 				newOption = new BuildOption();
 				newOption.countryID = i;
 				newOption.cost = Mathf.RoundToInt(Mathf.Pow(unitTypes[2].cost, 1f + 0.1f * playerCountries[i].buildings[2]));
-				newOption.ROI = (float)unitTypes[2].income / (float)newOption.cost;
+				newOption.ROI = (float)unitTypes[2].income / newOption.cost;
 				newOption.buildID = 2;
 				options.Add (newOption);
 			}

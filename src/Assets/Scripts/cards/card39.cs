@@ -3,7 +3,7 @@ using UnityEngine;
 public class card39 : cardBase {
 	public override void Activate (CardManager caller) {
 		GlobalVars.pl.ChangeCmdPoints (1);
-		int cash = Mathf.RoundToInt(0.1f * (float)GlobalVars.dm.CountCountriesWon () * (float)GlobalVars.dm.data.playerD.overallIncome);
+		int cash = Mathf.RoundToInt(0.1f * GlobalVars.dm.CountCountriesWon () * GlobalVars.dm.data.playerD.overallIncome);
 		GlobalVars.pl.ChangeCash (cash);
 
 		caller.DiscardCard ();

@@ -8,7 +8,7 @@ public class card4 : cardBase {
 			c.data.spyLevel++;
 			c.data.lastSpied = System.DateTime.Now.Ticks;
 
-			float randomness = Random.Range (1 - 0.8f / Mathf.Pow ((float)c.data.spyLevel, 1.5f), 1 + 0.8f / Mathf.Pow ((float)c.data.spyLevel, 1.5f));
+			float randomness = Random.Range (1 - 0.8f / Mathf.Pow (c.data.spyLevel, 1.5f), 1 + 0.8f / Mathf.Pow (c.data.spyLevel, 1.5f));
 
 			c.data.spiedArmy = Mathf.RoundToInt((c.data.army1 + c.data.army2) * randomness);
 

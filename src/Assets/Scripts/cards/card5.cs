@@ -12,7 +12,7 @@ public class card5 : cardBase {
 
 		foreach (Country c in dm.countries) {
 			if(c.data.playerCountry == false)
-				c.data.army1 = Mathf.RoundToInt((float)c.data.army1 * 0.97f);
+				c.data.army1 = Mathf.RoundToInt(c.data.army1 * 0.97f);
 			
 			c.RefreshDisplay ();
 		}

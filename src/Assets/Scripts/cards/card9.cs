@@ -5,7 +5,7 @@ public class card9 : cardBase {
 		dm = GlobalVars.dm;
 
 		if (dm.data.playerD.cmdPoints > 0) {
-			int targetCash = (int)(Mathf.RoundToInt (16.4f * Mathf.Pow (GlobalVars.dm.data.playerD.turn, 1.88f) + 100));
+			int targetCash = Mathf.RoundToInt (16.4f * Mathf.Pow (GlobalVars.dm.data.playerD.turn, 1.88f) + 100);
 			targetCash = Mathf.Max (targetCash / 100, 1);
 			targetCash *= 100;
 			targetCash *= pl.data.cmdPoints;
@@ -25,7 +25,7 @@ public class card9 : cardBase {
 		if (GameObject.Find ("Player") != null) {
 			pl = GlobalVars.pl;
 
-			int targetCash = (int)(Mathf.RoundToInt (16.4f * Mathf.Pow (GlobalVars.dm.data.playerD.turn, 1.88f) + 100));
+			int targetCash = Mathf.RoundToInt (16.4f * Mathf.Pow (GlobalVars.dm.data.playerD.turn, 1.88f) + 100);
 			targetCash = Mathf.Max (targetCash / 100, 1);
 			targetCash *= 100;
 			targetCash *= pl.data.cmdPoints;

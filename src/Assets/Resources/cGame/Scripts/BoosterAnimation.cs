@@ -22,7 +22,7 @@ public class BoosterAnimation : MonoBehaviour
     public void StartOpening(Card[] cardData, CollectionManager caller)
     {
         boosterPanel.SetActive(true);
-        blockClicks.GetComponent<CloseClick>().BlockClicks((CloseClick.Closed)null, true);
+        blockClicks.GetComponent<CloseClick>().BlockClicks(null, true);
         for (int i = 0; i < 3; i++)
         {
             cards[i].GetComponent<FillInCard>().FillIn(cardData[i]);
