@@ -45,7 +45,7 @@ public class MainMenu : MonoBehaviour
 
     private DataManager dm;
     private int savedCompensation;
-    private bool notChanged;
+    private bool notificationChanged;
     private GameObject currentPanel;
     private float tick = 1.0f;
     
@@ -75,7 +75,7 @@ public class MainMenu : MonoBehaviour
             batteryToggle[1].SetActive(false);
         }
 
-        notSlider.value = (float)PlayerPrefs.GetInt("notification");
+        notSlider.value = PlayerPrefs.GetInt("notification");
     }
 
     public void CheckTalentPoints()
@@ -288,7 +288,7 @@ public class MainMenu : MonoBehaviour
         settingsPanel.SetActive(true);
         menuPanel.SetActive(false);
         blockClicks.GetComponent<CloseClick>().BlockClicks(new CloseClick.Closed(CloseSettings));
-        notChanged = false;
+        notificationChanged = false;
 
         if(GlobalVars.gpl.SignedIn())
         {
@@ -322,7 +322,7 @@ public class MainMenu : MonoBehaviour
         tick -= Time.deltaTime;
         if(tick <= 0)
         {
-            int offerTimeSec = Mathf.RoundToInt((float)((dm.data.playerD.shopOfferTimestamp - DateTime.Now.Ticks)/1000/10000));
+            int offerTimeSec = Mathf.RoundToInt((dm.data.playerD.shopOfferTimestamp - DateTime.Now.Ticks)/1000/10000);
             if (offerTimeSec > 0)
             {
                 if (!offerBtn.activeSelf)
@@ -349,7 +349,7 @@ public class MainMenu : MonoBehaviour
     {
         Camera.main.GetComponent<ZoomMap>().enabl = true;
         settingsPanel.SetActive(false);
-        if (notChanged)
+        if (notificationChanged)
             GlobalVars.pl.ChangeCmdPoints(0);
     }
 
@@ -411,7 +411,7 @@ public class MainMenu : MonoBehaviour
             sliderImg.color = new Color(0.7f, 0.7f, 0.7f);
 
         PlayerPrefs.SetInt("notification", (int)value);
-        notChanged = true;
+        notificationChanged = true;
     }
 
     public void HideMenuBtns()

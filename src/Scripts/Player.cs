@@ -399,11 +399,11 @@ public class Player : MonoBehaviour
 
     public void BuyCMD()
     {
-        long income = Mathf.RoundToInt(this.data.overallIncome * 0.8f);
-        if (this.data.cash >= income)
+        long cmdCost = Mathf.RoundToInt(this.data.overallIncome * 0.8f);
+        if (this.data.cash >= cmdCost)
         {
             this.ChangeCmdPoints(1);
-            this.ChangeCash(-income);
+            this.ChangeCash(-cmdCost);
         }
     }
 

@@ -491,11 +491,11 @@ public class Shop : MonoBehaviour
                 float delay = 0f;
                 for (int i = 0; i < iconCount; i++)
                 {
-                    GameObject icon0 = GameObject.Instantiate(iconPrefab);
-                    icon0.GetComponent<ShopIcon>().Init(target.position, delay, bigAnim);
-                    icon0.GetComponent<Image>().sprite = icon;
-                    icon0.transform.SetParent(transform, false);
-                    icon0.transform.position = buyPosition;
+                    GameObject newIcon = GameObject.Instantiate(iconPrefab);
+                    newIcon.GetComponent<ShopIcon>().Init(target.position, delay, bigAnim);
+                    newIcon.GetComponent<Image>().sprite = icon;
+                    newIcon.transform.SetParent(transform, false);
+                    newIcon.transform.position = buyPosition;
                     delay += UnityEngine.Random.Range(0.5f / iconCount, 0.6f / iconCount);
                 }
             }
@@ -518,8 +518,7 @@ public class Shop : MonoBehaviour
 
     public void BuyGold(string receivedProductID)
     {
-        string id = receivedProductID;
-        GlobalVars.iap.BuyConsumable(this, id);
+        GlobalVars.iap.BuyConsumable(this, receivedProductID);
 
         if (toCall != null)
         {

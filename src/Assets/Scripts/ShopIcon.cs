@@ -19,16 +19,16 @@ public class ShopIcon : MonoBehaviour
 	
 	public void Init(Vector3 setTarget, float delay, bool rndRotate)
     {
-        Vector3 target0 = setTarget;
-        target0.x += UnityEngine.Random.Range(-20f, 20f);
-        target0.y += UnityEngine.Random.Range(-20f, 20f);
+        Vector3 newTarget = setTarget;
+        newTarget.x += UnityEngine.Random.Range(-20f, 20f);
+        newTarget.y += UnityEngine.Random.Range(-20f, 20f);
 
         if (rndRotate)
         {
             rndRotation = UnityEngine.Random.Range(-20f, 20f);
         }
 
-        target = target0;
+        target = newTarget;
 
         Invoke("StartAnimation", delay);
     }

@@ -5,9 +5,9 @@ public class card22 : cardBase {
 	public override void Activate(CardManager caller) {
 		dm = GlobalVars.dm;
 		long sumArmy = 0;
-		foreach(Country_Data final_data in dm.data.countryD) {
-			if(final_data.playerCountry) {
-				sumArmy = sumArmy + final_data.army1;
+		foreach(Country_Data countryData in dm.data.countryD) {
+			if(countryData.playerCountry) {
+				sumArmy = sumArmy + countryData.army1;
 			}
 		}
 		int bonusArmy = Mathf.RoundToInt(0.01f*sumArmy);
@@ -25,9 +25,9 @@ public class card22 : cardBase {
 		if(GameObject.Find("Player") != null) {
 			dm = GlobalVars.dm;
 			long sumArmy = 0;
-			foreach(Country_Data final_data in dm.data.countryD) {
-				if(final_data.playerCountry) {
-					sumArmy = sumArmy + final_data.army1;
+			foreach(Country_Data countryData in dm.data.countryD) {
+				if(countryData.playerCountry) {
+					sumArmy = sumArmy + countryData.army1;
 				}
 			}
 			int bonusArmy = Mathf.RoundToInt(0.01f*sumArmy);

@@ -11,7 +11,7 @@ public class MoveArmy : MonoBehaviour {
 	ZoomMap camControl;
 	int countryID;
 	public bool selected = false;
-	Player data;
+	Player pl;
 	public Text srcCountryTxt, srcArmyTxt, movePanelTitle, countryAttacker;
 	public GameObject countryPanel, attackerUnit, attackerTxt, defenderTxt;
 	public TextMeshProUGUI targetTxt;
@@ -43,7 +43,7 @@ public class MoveArmy : MonoBehaviour {
 	// Use this for initialization
 	void Start () {
 		dm = GlobalVars.dm;
-		data = GlobalVars.pl;
+		pl = GlobalVars.pl;
 		camControl = Camera.main.gameObject.GetComponent<ZoomMap> ();
 		sEm = smoke.GetComponent<ParticleSystem> ().emission;
 		rEm = cardResParts.GetComponent<ParticleSystem> ().emission;
@@ -120,7 +120,7 @@ public class MoveArmy : MonoBehaviour {
 				cost = Mathf.Clamp (cost, 1, 10);
 				if (dm.countries [id].hasEffect (2))
 					cost = 0;
-				if (data.data.cmdPoints >= cost){
+				if (pl.data.cmdPoints >= cost){
 					savedTarget = id;
 					savedCost = cost;
 					movePanelTitle.text = Loca.GetString ("combat.move");
@@ -168,7 +168,7 @@ public class MoveArmy : MonoBehaviour {
 		dm.countries[countryID].data.army2 = 0;
 		dm.countries[countryID].RefreshDisplay();
 		dm.countries[savedTarget].RefreshDisplay();
-		data.ChangeCmdPoints (-savedCost);
+		pl.ChangeCmdPoints (-savedCost);
 		attackerUnit.SetActive (false);
 		movePanel.SetActive(false);
 		CancelMove ();
@@ -244,7 +244,7 @@ public class MoveArmy : MonoBehaviour {
 				}
 				dm.countries [savedTarget].RefreshDisplay ();
 			}
-			data.ChangeCmdPoints (-savedCost);
+			pl.ChangeCmdPoints (-savedCost);
 		}
 	}
 
@@ -550,7 +550,7 @@ public class MoveArmy : MonoBehaviour {
 					c.data.relation = c.data.relation * 0.85f;
 			}
 		}
-		data.RefreshDisplay ();
+		pl.RefreshDisplay ();
 		defender.DestroyDribble ();
 		defender.RefreshDisplay ();
 		GlobalVars.qm.FullfilQuest (6);
@@ -705,7 +705,7 @@ public class MoveArmy : MonoBehaviour {
 	void HideShield(){
 		if (dm.CountriesLeft () == 0) {
 			CancelMove ();
-			data.GameWon ();
+			pl.GameWon ();
 		} else if (dm.CountriesLeft () == 5 && !dm.data.playerD.natoFormed && dm.data.playerD.currentScenario != 2) {
 			dm.data.playerD.natoFormed = true; // make sure it is called no more than once
 			foreach (Country c in dm.countries) {
@@ -735,32 +735,32 @@ public class MoveArmy : MonoBehaviour {
 	}
 
 	void CheckContinents(){
-		int[] n = new int[6];
+		int[] ownedPerContinent = new int[6];
 		foreach(Country c in dm.countries){
 			if (c.data.playerCountry)
-				n[c.continent]++;
+				ownedPerContinent[c.continent]++;
 		}
-		if (n[0] == 4) {
+		if (ownedPerContinent[0] == 4) {
 			Social.ReportProgress ("ACHIEVEMENT_ID_CONTINENT_1", 100.0f, (bool success) => {
 			});
 		}
-		if (n[1] == 6) {
+		if (ownedPerContinent[1] == 6) {
 			Social.ReportProgress ("ACHIEVEMENT_ID_CONTINENT_2", 100.0f, (bool success) => {
 			});
 		}
-		if (n[2] == 9) {
+		if (ownedPerContinent[2] == 9) {
 			Social.ReportProgress ("ACHIEVEMENT_ID_CONTINENT_3", 100.0f, (bool success) => {
 			});
 		}
-		if (n[3] == 12) {
+		if (ownedPerContinent[3] == 12) {
 			Social.ReportProgress ("ACHIEVEMENT_ID_CONTINENT_4", 100.0f, (bool success) => {
 			});
 		}
-		if (n[4] == 2) {
+		if (ownedPerContinent[4] == 2) {
 			Social.ReportProgress ("ACHIEVEMENT_ID_CONTINENT_5", 100.0f, (bool success) => {
 			});
 		}
-		if (n[5] == 10) {
+		if (ownedPerContinent[5] == 10) {
 			Social.ReportProgress ("ACHIEVEMENT_ID_CONTINENT_6", 100.0f, (bool success) => {
 			});
 		}
@@ -768,15 +768,15 @@ public class MoveArmy : MonoBehaviour {
 
 	public void SpyCountry(int id){
 		int spyID = -1;
-		if (data.data.spyAvailable [2])
+		if (pl.data.spyAvailable [2])
 			spyID = 2;
-		if (data.data.spyAvailable [1])
+		if (pl.data.spyAvailable [1])
 			spyID = 1;
-		if (data.data.spyAvailable [0])
+		if (pl.data.spyAvailable [0])
 			spyID = 0;
 		if (spyID != -1) {
 			ScriptableObject.CreateInstance<SoundPlayer> ().Init ("spy");
-			data.data.spyAvailable [spyID] = false;
+			pl.data.spyAvailable [spyID] = false;
 			if (DateTime.Now.Ticks - dm.countries [id].data.lastSpied >= 1728000000000L) {
 				dm.countries [id].data.spyLevel = 0;
 			}
@@ -790,8 +790,8 @@ public class MoveArmy : MonoBehaviour {
 			float errorRatio = UnityEngine.Random.Range (1 - 0.4f / Mathf.Pow (dm.countries [id].data.spyLevel, 1.5f), 1 + 0.4f / Mathf.Pow (dm.countries [id].data.spyLevel, 1.5f));
 			dm.countries[id].data.spiedArmy = Mathf.RoundToInt ((dm.countries [id].data.army1 + dm.countries [id].data.army2) * errorRatio);
 			dm.countries [id].RefreshDisplay ();
-			data.RefreshSpyCDs ();
-			data.RefreshDisplay ();
+			pl.RefreshSpyCDs ();
+			pl.RefreshDisplay ();
 		}
 	}
 

@@ -14,16 +14,16 @@ public class SplitArmies : MonoBehaviour {
 
 	public void OnSlidrChange(float percentage){
 
-		int maxAmount = 1;
+		int countryID = 1;
 
-		long currentArmy = dm.countries [maxAmount].data.army2 + dm.countries [maxAmount].data.army1;
+		long currentArmy = dm.countries [countryID].data.army2 + dm.countries [countryID].data.army1;
 
 		currentAmount = Mathf.FloorToInt (currentArmy * percentage);
 
-		dm.countries [maxAmount].data.army2 = currentAmount;
-		dm.countries [maxAmount].data.army1 = currentArmy - currentAmount;
+		dm.countries [countryID].data.army2 = currentAmount;
+		dm.countries [countryID].data.army1 = currentArmy - currentAmount;
 
-		dm.countries [maxAmount].RefreshDisplay ();
+		dm.countries [countryID].RefreshDisplay ();
 
 	}
 }

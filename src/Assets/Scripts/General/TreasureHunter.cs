@@ -100,10 +100,10 @@ public class TreasureHunter : MonoBehaviour {
 			dir.transform.SetParent (directionParent.transform, false);
 			dir.transform.position = probeO.transform.position;
 			Image arrow = dir.GetComponent<Image> ();
-			Vector3 ScaleChange;
-			ScaleChange = new Vector3 ();
-			ScaleChange.z = Mathf.Atan2 (-localPos.y + treasureLocation.y, -localPos.x+treasureLocation.x) * Mathf.Rad2Deg - 90;
-			arrow.GetComponent<RectTransform> ().localEulerAngles = ScaleChange;
+			Vector3 angles;
+			angles = new Vector3 ();
+			angles.z = Mathf.Atan2 (-localPos.y + treasureLocation.y, -localPos.x+treasureLocation.x) * Mathf.Rad2Deg - 90;
+			arrow.GetComponent<RectTransform> ().localEulerAngles = angles;
 		}
 
 		Image[] pulses = probeO.GetComponentsInChildren<Image> ();

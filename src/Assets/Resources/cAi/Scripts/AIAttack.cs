@@ -82,11 +82,11 @@ public class AIAttack : MonoBehaviour
             if (aiAttacker.data.infection >= 1f)
             {
                 long total = 0;
-                foreach (Country count in GlobalVars.dm.countries)
+                foreach (Country country in GlobalVars.dm.countries)
                 {
-                    if (count.data.playerCountry)
+                    if (country.data.playerCountry)
                     {
-                        total += count.data.army1;
+                        total += country.data.army1;
                     }
                 }
                 armySize = Mathf.RoundToInt(total * 0.02f);
