@@ -62,7 +62,7 @@ public static class Blanks
     // The texts that blanks hold before the code writes them.
     static readonly Dictionary<string, string> Texts = Pairs("goldPackages0 +80 goldPackages1 +500 goldPackages2 +1200 goldPackages3 +2500 goldPackages4 +6500");
 
-    static readonly Dictionary<string, int> Lengths = new Dictionary<string, int> { ["countryIMGs"] = 43, ["lbIDs"] = 43 };
+    static readonly Dictionary<string, int> Lengths = new Dictionary<string, int> { ["countryIMGs"] = Content.Countries.Length, ["lbIDs"] = Content.Countries.Length };
 
     // GameObject fields the code instantiates that do not end in "Prefab".
     static readonly HashSet<string> PrefabNames = new HashSet<string> { "probe", "probeCD", "careerPanel", "payoutPanel" };

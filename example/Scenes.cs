@@ -113,7 +113,7 @@ public static class Scenes
         Label(camp, "ResetGame", "ui.start");
         var list = Child(camp, "ScenarioList");
         Child(list, "Template");
-        for (int i = 0; i < 4; i++) Child(list, "Scenario" + i, typeof(DropDownDisable));
+        for (int i = 0; i < GlobalVars.scenarioOrder.Length; i++) Child(list, "Scenario" + i, typeof(DropDownDisable));
         Child(mm.menuBtns = Child(menu, "menuBtns"), "ShopShine", typeof(Animation), typeof(ShineAnimation));
         var hq = mm.hqPanel = Hidden(menu, "hqPanel");
         Label(hq, "Title", "ui.hq");

@@ -7,7 +7,7 @@ public class card18 : cardBase {
 		pl = GlobalVars.pl;
 		int bonus = 0;
 		foreach(Country_Data c in dm.data.countryD) {
-			if(c.relation >= 0.9f && !c.playerCountry) {
+			if(c.relation >= GlobalVars.rel_nemesis && !c.playerCountry) {
 				bonus++;
 			}
 		}
@@ -23,7 +23,7 @@ public class card18 : cardBase {
 			dm = GlobalVars.dm;
 			int bonus = 0;
 			foreach(Country_Data c in dm.data.countryD) {
-				if(c.relation >= 0.9f && !c.playerCountry) {
+				if(c.relation >= GlobalVars.rel_nemesis && !c.playerCountry) {
 					bonus++;
 				}
 			}

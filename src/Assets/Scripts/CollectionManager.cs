@@ -246,15 +246,15 @@ public class CollectionManager : MonoBehaviour
                 }
                 destroy10.interactable = false;
             }
-            if (savedCardID == 0 && dm.data.cardD.unlockedCards[0] <= 3)
+            if (savedCardID == (int)AllCards.Diversity && dm.data.cardD.unlockedCards[(int)AllCards.Diversity] <= 3)
             {
                 destroy1.interactable = false;
             }
-            if (savedCardID == 1 && dm.data.cardD.unlockedCards[1] <= 5)
+            if (savedCardID == (int)AllCards.Mobilization && dm.data.cardD.unlockedCards[(int)AllCards.Mobilization] <= 5)
             {
                 destroy1.interactable = false;
             }
-            if (savedCardID == 2 && dm.data.cardD.unlockedCards[2] <= 2)
+            if (savedCardID == (int)AllCards.Recon && dm.data.cardD.unlockedCards[(int)AllCards.Recon] <= 2)
             {
                 destroy1.interactable = false;
             }

@@ -32,7 +32,7 @@ public class Highscore : MonoBehaviour
 
         //fill all country buttons with country names in array + flags
         createdCountries = new List<GameObject>();
-        for (int i = 0; i < 43; i++)
+        for (int i = 0; i < GlobalVars.dm.countries.Length; i++)
         {
             createdCountry = Instantiate(countryPrefab);
             createdCountry.GetComponentInChildren<Text>().text = Loca.GetString(GlobalVars.dm.countries[i].countryName);
@@ -165,8 +165,7 @@ public class Highscore : MonoBehaviour
             {
                 foreach (string name in toDisplay.playerScoreNames)
                 {
-                    string rankString = string.Empty;                    
-                    rankString = toDisplay.playerScoreRanks[i].ToString() +".<pos=60>";
+                    string rankString = toDisplay.playerScoreRanks[i].ToString() +".<pos=60>";
                     if (name == toDisplay.playerName)
                     {
                         getNames += rankString + "<color=#03ed7a>" + name + "</color>\n";

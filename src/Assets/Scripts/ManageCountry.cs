@@ -141,7 +141,7 @@ public class ManageCountry : MonoBehaviour {
 		}
 		effectsTxt.text = string.Empty;
 		foreach (CountryEffect ef in c.data.effects) {
-			int left = (int)((ef.endTime - DateTime.Now.Ticks) / 10000000L);
+			int left = (int)((ef.endTime - DateTime.Now.Ticks) / TimeSpan.TicksPerSecond);
 			effectsTxt.text += Loca.GetString ("effect." + ef.id, Utility.FormatSeconds (left)) + "\n";
 		}
 
@@ -155,7 +155,7 @@ public class ManageCountry : MonoBehaviour {
 		BuildEvent running = GlobalVars.eh.GetBuildEventByCountry (openID);
 		buildTxt.text = string.Empty;
 		if (running != null) {
-			int left = (int)((running.timeStamp - DateTime.Now.Ticks) / 10000000L);
+			int left = (int)((running.timeStamp - DateTime.Now.Ticks) / TimeSpan.TicksPerSecond);
 			buildTxt.text = Loca.GetString ("country.building", Loca.GetString ("unit." + running.unitID), Utility.FormatSeconds (Mathf.Max (left, 0)));
 		}
 		for (int i = 0; i < buildBtns.Length; i++) {
