@@ -2,7 +2,7 @@ using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
 
-// Jobs 8 (cards in play), 9 (quests), 10 (treasure hunt), 19 (the tutorial in the main scene).
+// Cards in play, quests, the treasure hunt, the tutorial in the main scene.
 public class CardTests
 {
     // A player past the tutorial, back in the game on his save: the hand is dealt from this deck.
@@ -32,7 +32,7 @@ public class CardTests
 
     static long Hours(CountryEffect e) => (e.endTime - DateTime.Now.Ticks + TimeSpan.TicksPerMinute) / TimeSpan.TicksPerHour;
 
-    // ---- 8 cards in play ----
+    // ---- cards in play ----
 
     [Fact]
     public void PlayingACardSpendsItsResourceAndDealsTheNextCard()
@@ -160,7 +160,7 @@ public class CardTests
         Assert.Equal(new[] { 110, 110, 70 }, World.Pd.cardResources);   // +40 each, the card's 40 blue paid
     }
 
-    // ---- 9 quests ----
+    // ---- quests ----
 
     [Fact]
     public void PlayingThreeCardsFulfilsTheCardQuestAndItsBoosterIsClaimed()
@@ -198,7 +198,7 @@ public class CardTests
         // a quest of each reward kind, and what the kind adds to: gold, cash, CMD, boosters, red, green, blue (3: the spies, 4: the treasure hunt)
         int[] quests = { 3, 0, 2, 8, 14, 1, 9, 10, 11, 16 };
         string[] adds = { "0", "1", "2", "", "", "3", "4", "5", "6", "456" };
-        for (int kind = 0; kind < 10; kind++)
+        for (int kind = 0; kind < quests.Length; kind++)
         {
             var q = GlobalVars.qm.questConfig[quests[kind]];
             pd.spyAvailable = new[] { false, false, false };
@@ -206,7 +206,7 @@ public class CardTests
             long[] before = counts();
             World.Do(Quest(q.id, slot: 2));   // the only quest shows on the first button
             Assert.Equal(kind, q.rewardType);
-            Assert.Equal(Enumerable.Range(0, 7).Select(i => adds[kind].Contains(i.ToString()) ? (long)q.rewardAmount : 0L), counts().Zip(before, (a, b) => a - b));
+            Assert.Equal(Enumerable.Range(0, 7).Select(i => adds[kind].Contains(i.ToString()) ? q.rewardAmount : 0L), counts().Zip(before, (a, b) => a - b));
             Assert.Equal(kind == 3, pd.spyAvailable.All(s => s));
             Assert.Equal(kind == 4, GlobalVars.treasure.treasureActive);
             Assert.Equal(-1, pd.currentQuests[2]);
@@ -258,7 +258,7 @@ public class CardTests
         Assert.DoesNotContain("adText", World.Do("click QuestManager OpenInfos 0", "show questInfos"));
     }
 
-    // ---- 10 treasure hunt ----
+    // ---- treasure hunt ----
 
     static string TapOn(Vector3 world, float dx = 0)
     {
@@ -313,7 +313,7 @@ public class CardTests
         Assert.Equal("+1 CP", t.treasure.GetComponentInChildren<Text>().text);
     }
 
-    // ---- 19 the tutorial ----
+    // ---- the tutorial ----
 
     static string Claim() => World.Do("click QuestManager OpenInfos 0", "click QuestManager RewardQuest", "show QuestManager/panel");
 

@@ -2,7 +2,7 @@ using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
 
-// Jobs 21 (build the deck), 22 (open a booster), 23 (destroy cards), 19 (DeckTutorial in the deck builder).
+// Build the deck, open a booster, destroy cards, DeckTutorial in the deck builder.
 public class DeckTests
 {
     // A new campaign after the first one: the start country chosen, the war room opens to build the deck.

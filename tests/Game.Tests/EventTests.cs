@@ -4,7 +4,7 @@ using LocalNotifications;
 using UnityEngine;
 using Xunit;
 
-// Job 6: the timed events (EventHandler), offline time caught up on load, the CMD notification.
+// The timed events (EventHandler), offline time caught up on load, the CMD notification.
 public class EventTests
 {
     static Country_Data C(int id) => World.C(id);

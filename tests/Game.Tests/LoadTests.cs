@@ -2,7 +2,7 @@ using System.Runtime.Serialization.Formatters.Binary;
 using UnityEngine;
 using Xunit;
 
-// Jobs 1 (start and load), 2 (choose the start country), 18 (save), and the data rules under them:
+// Start and load, choosing the start country, the save, and the data rules under them:
 // Loca, the save file through DataManager, the cloud save's layers.
 public class LoadTests
 {
@@ -83,7 +83,7 @@ public class LoadTests
         World.NewGame(12);
         var near = ByDistance(12);
         Assert.All(near.Skip(1).Take(7), c => Assert.InRange(c.data.army1, 60, 69));
-        for (int i = 8; i < 43; i++)
+        for (int i = 8; i < near.Count; i++)
         {
             float expected = i <= 16 ? 50 * Mathf.Pow(i - 7, 1.15f) + 50 : i <= 39 ? 75 * Mathf.Pow(i - 7, 1.2f) : 100 * Mathf.Pow(i - 7, 1.7f);
             Assert.Equal(Mathf.RoundToInt(expected), near[i].data.army1);

@@ -2,7 +2,7 @@ using UnityEngine;
 using Xunit;
 using Random = UnityEngine.Random;
 
-// Jobs 3 (move and attack), 4 (spy), 5 (AI and zombie attacks), 7 (country panel).
+// Move and attack, spy, AI and zombie attacks, the country panel.
 public class MapTests
 {
     static Country_Data C(int id) => World.C(id);
@@ -40,7 +40,7 @@ public class MapTests
         World.Pd.countriesConquered++;
     }
 
-    // ---- job 3: move and attack ----
+    // ---- move and attack ----
 
     [Fact]
     public void DraggingHalfTheArmyOntoANeighbourConquersItAndRaisesTheLevel()
@@ -233,7 +233,7 @@ public class MapTests
         Assert.InRange(C(40).army1, 100, 130);       // the player's own troops do not grow
     }
 
-    // ---- job 4: spy ----
+    // ---- spy ----
 
     [Fact]
     public void SpyingOnACountryShowsItsEstimatedArmy()
@@ -274,7 +274,7 @@ public class MapTests
         Assert.True(GlobalVars.mc.spyBtn.interactable);
     }
 
-    // ---- job 5: AI and zombie attacks ----
+    // ---- AI and zombie attacks ----
 
     // Egypt and Saudi Arabia are the player's; Iran (whose nearest neighbour is Saudi Arabia) is hostile.
     static void Border(long iran, long saudi)
@@ -389,7 +389,7 @@ public class MapTests
         Assert.False(C(40).playerCountry);
     }
 
-    // ---- job 7: country panel ----
+    // ---- country panel ----
 
     [Fact]
     public void TappingACountryOpensItsPanelWithFiguresPerksAndEffects()

@@ -26,7 +26,7 @@ public class MenuTests
         finally { StoreStandIn.PurchasesSucceed = false; }
     }
 
-    // ---- 11 Career ----
+    // ---- Career ----
 
     [Fact]
     public void CareerShowsTheLevelAndSpendsTalentPointsUntilNoneAreLeft()
@@ -87,7 +87,7 @@ public class MenuTests
         Assert.Equal("Highest level reached: +50 gold for every further level", Open(400000, 10).openPointsTxt.text);
     }
 
-    // ---- 12 HQ ----
+    // ---- HQ ----
 
     [Fact]
     public void HqShowsTheServersNewsNewestFirstAndTheSaleInTheShop()
@@ -111,7 +111,7 @@ public class MenuTests
         Assert.False(Obj("notifyHQ").activeSelf);          // the news read before
     }
 
-    // ---- 13 Shop ----
+    // ---- Shop ----
 
     [Fact]
     public void ShopSellsCmdForGoldWhileTheGoldLasts()
@@ -205,7 +205,7 @@ public class MenuTests
         Assert.Equal(2L, pd.shopOfferTimestamp);            // taken: not started again
     }
 
-    // ---- 14 New campaign ----
+    // ---- New campaign ----
 
     [Fact]
     public void NewCampaignPaysCompensationAndStartsTheChosenScenario()
@@ -255,7 +255,7 @@ public class MenuTests
         Assert.Equal((0, 1), (pd.gold, pd.currentScenario));    // no compensation from an earlier opening
     }
 
-    // ---- 15 Game won ----
+    // ---- Game won ----
 
     [Fact]
     public void WonCampaignRanksPaysGoldAndAsksForANameTheServerAccepts()
@@ -299,7 +299,7 @@ public class MenuTests
         Assert.False(GlobalVars.mm.blockClicks.GetComponent<Button>().interactable);
     }
 
-    // ---- 16 Highscores ----
+    // ---- Highscores ----
 
     [Fact]
     public void HighscoresListTheFastestByScenarioCountryAndDays()
@@ -344,7 +344,7 @@ public class MenuTests
         Assert.Contains("OpenURL: mailto:", World.Do("click HighscorePanel ReportUser"));
     }
 
-    // ---- 17 Settings ----
+    // ---- Settings ----
 
     [Fact]
     public void SoundAndBatterySaverSwitchAndAreKeptForTheNextStart()
@@ -401,7 +401,7 @@ public class MenuTests
         Assert.Equal(0, PlayerPrefs.GetInt("notification"));
     }
 
-    // ---- 20 Small screens ----
+    // ---- Small screens ----
 
     [Fact]
     public void MenuShowsCampaignTimeAndScenarioTipsCloseAndBermudaUnlocksCard21()
@@ -442,7 +442,7 @@ public class MenuTests
         Assert.True(GlobalVars.bermuda.cthul.activeSelf);
     }
 
-    // ---- 24 Globe ----
+    // ---- Globe ----
 
     [Fact]
     public void GlobeGoesBackToTheSameGameAndChangeScenesLoadsItAgain()
@@ -470,7 +470,7 @@ public class MenuTests
         Assert.Contains("Country12/Army12/ArmyText: 130", s);
     }
 
-    // ---- 25 Balance simulator ----
+    // ---- Balance simulator ----
 
     [Fact]
     public void SimulatorWritesHourlyRowsAndNothingGrowsDuringTheNight()
@@ -486,7 +486,7 @@ public class MenuTests
         Assert.True(rows[24][2] > rows[23][2]);
     }
 
-    // ---- 26 Trailer scene ----
+    // ---- Trailer scene ----
 
     [Fact]
     public void TrailerAttackHitsThreeTimesWeakerAgainstAStrongerDefenderAndCountriesTurnRed()

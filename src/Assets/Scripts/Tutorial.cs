@@ -210,7 +210,7 @@ public class Tutorial : MonoBehaviour
         showHand = true;
         if (dm.data.playerD.shopOfferTimestamp == 0)
         {
-            dm.data.playerD.shopOfferTimestamp = System.DateTime.Now.AddHours(48).Ticks; // chosen: the offer lasts two days
+            dm.data.playerD.shopOfferTimestamp = System.DateTime.Now.AddHours(48).Ticks; // the offer lasts two days
         }
         Show(Loca.GetString("tutorial.eighth"));
         ShowArrow(-1);
