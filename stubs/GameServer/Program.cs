@@ -48,14 +48,14 @@ while (true)
     ctx.Response.Close();
 }
 
-Answer Handle(string path, NameValueCollection f, long now)
+Answer Handle(string path, NameValueCollection form, long now)
 {
-    string user = f["user"] ?? string.Empty;
+    string user = form["user"] ?? string.Empty;
     switch (path)
     {
         case "updates":
             var updates = new List<Answer>();
-            if (f["what"] == "all")
+            if (form["what"] == "all")
             {
                 updates.Add(state.saves.TryGetValue(user, out Save status)
                     ? new Answer(200000, "save", Json(new { status.index, status.forceload }))
@@ -70,7 +70,7 @@ Answer Handle(string path, NameValueCollection f, long now)
             }
             return new Answer(200000, "save", Json(new { responses = new[] { new Answer(200000, "saveData", save.saveData), new Answer(200000, "eventData", save.eventData) } }));
         case "save/store":
-            state.saves[user] = new Save(long.Parse(f["index"]), state.saves.TryGetValue(user, out Save old) && old.forceload, f["saveData"], f["eventData"]);
+            state.saves[user] = new Save(long.Parse(form["index"]), state.saves.TryGetValue(user, out Save old) && old.forceload, form["saveData"], form["eventData"]);
             return Stored(200000, "save", string.Empty);
         case "save/noforce":
             if (state.saves.TryGetValue(user, out Save forced))
@@ -82,24 +82,24 @@ Answer Handle(string path, NameValueCollection f, long now)
             return new Answer(200000, "time", now.ToString());
         case "campaign/start":
             string id = Guid.NewGuid().ToString("N");
-            state.campaigns[id] = new Campaign(user, int.Parse(f["scenario"]), int.Parse(f["country"]), now, false);
+            state.campaigns[id] = new Campaign(user, int.Parse(form["scenario"]), int.Parse(form["country"]), now, false);
             return Stored(200000, "campaign", id);
         case "campaign/check":
-            bool known = state.campaigns.TryGetValue(f["campaign"] ?? string.Empty, out Campaign running) && running.user == user;
+            bool known = state.campaigns.TryGetValue(form["campaign"] ?? string.Empty, out Campaign running) && running.user == user;
             return new Answer(200000, "campaign", (known ? running.started : 0) + "~" + now);
         case "campaign/end":
-            if (!state.campaigns.TryGetValue(f["campaign"] ?? string.Empty, out Campaign done) || done.user != user || done.ended)
+            if (!state.campaigns.TryGetValue(form["campaign"] ?? string.Empty, out Campaign done) || done.user != user || done.ended)
             {
                 return new Answer(200102, "rank", "-1");
             }
-            int seconds = int.Parse(f["seconds"]);
-            state.campaigns[f["campaign"]] = done with { ended = true };
+            int seconds = int.Parse(form["seconds"]);
+            state.campaigns[form["campaign"]] = done with { ended = true };
             state.scores.Add(new Score(user, done.scenario, done.country, seconds, now));
             int rank = 1 + Ranking(done.scenario, done.country, 0, now).Count(s => s.user != user && s.seconds < seconds);
-            bool nameGone = !string.IsNullOrEmpty(f["name"]) && f["name"] != state.names.GetValueOrDefault(user);
+            bool nameGone = !string.IsNullOrEmpty(form["name"]) && form["name"] != state.names.GetValueOrDefault(user);
             return Stored(nameGone ? 200104 : 200000, "rank", rank.ToString());
         case "name":
-            string name = f["name"] ?? string.Empty;
+            string name = form["name"] ?? string.Empty;
             string result = name.Length < 3 ? "3"
                 : name.Length > 16 ? "2"
                 : !name.All(c => char.IsLetterOrDigit(c) || c is ' ' or '_' or '-' or '.') ? "4"
@@ -112,7 +112,7 @@ Answer Handle(string path, NameValueCollection f, long now)
             }
             return Stored(200000, "name", result);
         case "highscore":
-            List<Score> ranked = Ranking(int.Parse(f["scenario"]), int.Parse(f["country"]), int.Parse(f["days"]), now);
+            List<Score> ranked = Ranking(int.Parse(form["scenario"]), int.Parse(form["country"]), int.Parse(form["days"]), now);
             int mine = ranked.FindIndex(s => s.user == user);
             int from = Math.Max(10, mine - 5);
             int[] near = mine < 10 ? [] : Enumerable.Range(from, Math.Min(ranked.Count, mine + 6) - from).ToArray();
@@ -129,7 +129,7 @@ Answer Handle(string path, NameValueCollection f, long now)
             }));
         case "log":
             File.AppendAllText(Path.Combine(dir, "events.log"), $"{DateTimeOffset.FromUnixTimeSeconds(now):o}\tuser={user}\t"
-                + string.Join("\t", f.AllKeys.Where(k => k != "user").Select(k => k + "=" + f[k])) + "\n");
+                + string.Join("\t", form.AllKeys.Where(k => k != "user").Select(k => k + "=" + form[k])) + "\n");
             return new Answer(200000, "log", string.Empty);
     }
     return null;

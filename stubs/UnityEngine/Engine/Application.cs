@@ -58,16 +58,16 @@ namespace UnityEngine
 
         private static Store store;
         private static string FilePath => Path.Combine(Application.persistentDataPath, "playerprefs.json");
-        private static Store S => store ??= File.Exists(FilePath) ? JsonSerializer.Deserialize<Store>(File.ReadAllText(FilePath)) : new Store();
+        private static Store Loaded => store ??= File.Exists(FilePath) ? JsonSerializer.Deserialize<Store>(File.ReadAllText(FilePath)) : new Store();
 
         internal static void Reload() => store = null;
 
-        public static int GetInt(string key, int defaultValue = 0) => S.ints.TryGetValue(key, out var v) ? v : defaultValue;
-        public static string GetString(string key, string defaultValue = "") => S.strings.TryGetValue(key, out var v) ? v : defaultValue;
-        public static void SetInt(string key, int value) { Remove(key); S.ints[key] = value; Save(); }
-        public static void SetString(string key, string value) { Remove(key); S.strings[key] = value ?? ""; Save(); }
-        public static void Save() => File.WriteAllText(FilePath, JsonSerializer.Serialize(S));
-        private static void Remove(string key) { S.ints.Remove(key); S.strings.Remove(key); }
+        public static int GetInt(string key, int defaultValue = 0) => Loaded.ints.TryGetValue(key, out var v) ? v : defaultValue;
+        public static string GetString(string key, string defaultValue = "") => Loaded.strings.TryGetValue(key, out var v) ? v : defaultValue;
+        public static void SetInt(string key, int value) { Remove(key); Loaded.ints[key] = value; Save(); }
+        public static void SetString(string key, string value) { Remove(key); Loaded.strings[key] = value ?? ""; Save(); }
+        public static void Save() => File.WriteAllText(FilePath, JsonSerializer.Serialize(Loaded));
+        private static void Remove(string key) { Loaded.ints.Remove(key); Loaded.strings.Remove(key); }
     }
 
     public class TextAsset : Object

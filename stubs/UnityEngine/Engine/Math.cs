@@ -43,8 +43,8 @@ namespace UnityEngine
         public static Color white => new Color(1f, 1f, 1f);
         public static Color red => new Color(1f, 0f, 0f);
         public static Color Lerp(Color a, Color b, float t) { t = Mathf.Clamp(t, 0f, 1f); return new Color(a.r + (b.r - a.r) * t, a.g + (b.g - a.g) * t, a.b + (b.b - a.b) * t, a.a + (b.a - a.a) * t); }
-        public static implicit operator Color32(Color c) => new Color32(B(c.r), B(c.g), B(c.b), B(c.a));
-        private static byte B(float f) => (byte)MathF.Round(Mathf.Clamp(f, 0f, 1f) * 255f);
+        public static implicit operator Color32(Color c) => new Color32(ToByte(c.r), ToByte(c.g), ToByte(c.b), ToByte(c.a));
+        private static byte ToByte(float f) => (byte)MathF.Round(Mathf.Clamp(f, 0f, 1f) * 255f);
     }
 
     [Serializable]
