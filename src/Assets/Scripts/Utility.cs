@@ -39,8 +39,3 @@ public static class Utility
             .ThenBy(c => Vector3.Distance(c.transform.position, from)).ToList();
     }
 }
-
-// CardManager and card21 name this namespace; nothing lives in it
-namespace Utils
-{
-}
